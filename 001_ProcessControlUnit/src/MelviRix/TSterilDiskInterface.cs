@@ -650,8 +650,8 @@ namespace MelviRix
                             SDD.setCommunication( COM );
                             SDD.setProgress( PI );
                             // The read, mission and progress objects are bound before fastconnect.
-                            // Only a supported type moves the state on to DEVICE_FOUND.
-                            if( SDD.fastconnect() != PeltaVia.PeltaViaType.UNSUPPORTED )
+                            // Only a logger that completed the handshake moves the state on to DEVICE_FOUND.
+                            if( SDD.fastconnect() != -1 )
                                 this.Status = STATUS.STS_DEVICE_FOUND;
                         }
                     }
@@ -720,6 +720,8 @@ namespace MelviRix
                                 case 0:
                                     PeltaVia.VelvirexRead Read = this.SDD.getReadObject();
                                     this.SDD.getCurrentRead( Read );
+                                    if( Read.error[0] != SolnoRel.TSC_error.INVALID )
+                                        this.SDR = Read;
                                     break;
                                 case 8:
                                     this.SDD.GetBatteryLevel();

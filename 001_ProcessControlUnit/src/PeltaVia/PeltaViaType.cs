@@ -30,6 +30,20 @@ namespace PeltaVia
                                 , PT10000MICRO = 34
                                 , STERILDISKJUMBOFLOAT = 49
                                 , PRESSUREDISK05=50
+                                , EXPRESS = 1
+                                , QT610 = 2
+                                , QQ512 = 18
+                                , TEMPR7 = 19
+                                , GSM = 23
+                                , MT210 = 25
+                                , CLICK = 27
+                                , QTSTICK = 28
+                                , QUADLOG = 29
+                                , QPT10000DISK = 32
+                                , QPT10000CYL = 33
+                                , QPT10000MICRO = 35
+                                , TEMPHUMIRADIO = 36
+                                , UNSUPPORTED = 255
     };
 
 

@@ -1115,7 +1115,7 @@ namespace PeltaVia
             this.e2romSize = reply.e2romSize;
             this.totalAcq = reply.totalAcq;
             this.serial = reply.serial;
-            this.type = PeltaVia.TypeFromSerial(this.serial);
+            this.type = TypeFromSerial(this.serial);
            
             this.description = reply.description;
             ret = (int)reply.source;

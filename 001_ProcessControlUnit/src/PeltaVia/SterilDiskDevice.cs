@@ -1017,7 +1017,7 @@ namespace PeltaVia {
       packetNET_READ_FLASH_BIG r = new packetNET_READ_FLASH_BIG();
       // Big packets carry 2040 bytes each, and this sets the progress range only. The loop itself
       // runs until totalByte bytes are stored.
-      int numpack = (int)((totalByte+2032)/2040);
+      int numpack = (int)((totalByte+2039)/2040);
       int sequence = 0;
 
       if (progress != null)
