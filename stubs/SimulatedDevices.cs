@@ -268,7 +268,7 @@ namespace FILEIO
                         data[3] = 23;
                         BitConverter.GetBytes((float)(Number(line[3]) + 273.15)).CopyTo(data, 19);
                     }
-                    stream.Add((byte)(11 + data.Length));
+                    stream.Add((byte)(13 + data.Length));
                     stream.AddRange(new byte[] { 0, 2, 0 });
                     stream.AddRange(BitConverter.GetBytes((ushort)Number(line[1])));
                     stream.AddRange(BitConverter.GetBytes((uint)Number(line[0])));

@@ -1672,8 +1672,8 @@ namespace ProcessControlUnit
             if (tbValidationProgram.Text != Process.ValidationProgram)
                 tbValidationProgram.Text = Process.ValidationProgram;
 
-            if (tbReportNumber.Text != Process.ValidationProgram)
-                tbReportNumber.Text = Process.ValidationProgram;
+            if (tbReportNumber.Text != Process.ReportNumber)
+                tbReportNumber.Text = Process.ReportNumber;
 
             if (tbProductCode.Text != Process.ProductCode)
                 tbProductCode.Text = Process.ProductCode;

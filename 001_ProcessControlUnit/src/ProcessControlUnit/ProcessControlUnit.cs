@@ -648,9 +648,10 @@ namespace ProcessControlUnit
 					{
 						USBHID.USB_HID usbhid = USBHID.USB_HID.getDeviceFile(hid[i]);
 						USBHID.HIDD_ATTRIBUTES attributes = usbhid.getHidAttributes();
-						// The string compared here must match the Receiver's ToString format used
-						// in SaveConfiguration, or a saved receiver is never found again.
-						if (attributes.VendorID == 0x04D8 && attributes.ProductID == 0xFDDB && pcus.ReceiverHID == "Radio receiver (" + usbhid.GetManufacturerString() + "/" + usbhid.GetProductString() + ": " + usbhid.GetSerialNumberString() + ")" )
+						// The product ID is the 0xFDFB that Setup lists, and the string compared
+						// here must match the USB_HID ToString saved in SaveConfiguration, or a
+						// saved receiver is never found again.
+						if (attributes.VendorID == 0x04D8 && attributes.ProductID == 0xFDFB && pcus.ReceiverHID == "Radio receiver (" + usbhid.GetManufacturerString() + "/" + usbhid.GetProductString() + ": " + usbhid.GetSerialNumberString() + ")" )
 						{
 							usbhid.close();
 							Radio = new Receiver(usbhid);

@@ -277,6 +277,15 @@ namespace ProcessControlUnit
                 return;
             Serving = true;
             if (StartDevice)
+                Scan(pInterface, bStart);
+            Serving = false;
+        }
+        /// <summary>
+        /// Keeps the interface panel in pInterface: scans for a disk interface while there is
+        /// none, and enables bStart while the panel is idle. The Stop dialog scans the same way.
+        /// </summary>
+        internal static void Scan(Panel pInterface, Button bStart)
+        {
             {
                 MelviRix.TSterilDiskInterface INTERFACE = null;
                 foreach (Control ix in pInterface.Controls)
@@ -370,7 +379,6 @@ namespace ProcessControlUnit
                     }
                 }
             }
-            Serving = false;
         }
         #endregion
         #region Events
