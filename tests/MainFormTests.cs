@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using ProcessMonitor;
+using Xunit;
+using PCU = ProcessControlUnit.ProcessControlUnit;
+
+namespace Tests
+{
+    public class MainFormTests
+    {
+        static string NewRoot()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "pm-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            return root;
+        }
+
+        [Fact]
+        public void NewUnitsAreSavedAndComeBackAtTheNextStartInLite()
+        {
+            string root = NewRoot();
+            using (MainForm main = new MainForm(root))
+            {
+                main.tsbNew_Click(null, null);
+                main.tsbNew_Click(null, null);
+                Assert.True(File.Exists(Path.Combine(root, "Autoclave 1", "setup.xml")));
+                Assert.True(File.Exists(Path.Combine(root, "Autoclave 2", "setup.xml")));
+            }
+            using (MainForm main = new MainForm(root))
+            {
+                Assert.Equal(new[] { "Autoclave 1", "Autoclave 2" }, main.Units.ConvertAll(u => u.ToString()).ToArray());
+                Assert.Equal(SECURITY.Security.PROGRAMMODE.LITE, UI.Get<SECURITY.Security.PROGRAMMODE>(main.Units[0], "ProgramMode"));
+                Assert.True(Directory.Exists(Path.Combine(root, MainForm.CertificateFolder)));
+            }
+        }
+
+        [Fact]
+        public void RenameMovesTheFolderAndRefusesABadName()
+        {
+            string root = NewRoot();
+            using (MainForm main = new MainForm(root))
+            {
+                main.tsbNew_Click(null, null);
+                main.tsbNew_Click(null, null);
+                main.Show();
+                PCU unit = main.Units[0];
+                foreach (string name in new[] { "Autoclave 2", "Bad.", "Retort" })
+                {
+                    UI.Call(unit, "tsslName_Click");
+                    ToolStripTextBox box = (ToolStripTextBox)UI.Get<StatusStrip>(unit, "ssStatus").Items[1];
+                    box.Text = name;
+                    UI.Call(unit, "tstName_KeyDown", box, new KeyEventArgs(Keys.Return));
+                    if (name != "Retort")
+                    {
+                        Assert.Equal("Name Not Valid", UI.Get<ErrorProvider>(unit, "errorProvider1").GetError(box.Control));
+                        UI.Get<StatusStrip>(unit, "ssStatus").Items.Remove(box);
+                        UI.Get<ToolStripStatusLabel>(unit, "tsslName").Visible = true;
+                    }
+                }
+                Assert.False(Directory.Exists(Path.Combine(root, "Autoclave 1")));
+                Assert.True(File.Exists(Path.Combine(root, "Retort", "setup.xml")));
+                main.Hide();
+            }
+            using (MainForm main = new MainForm(root))
+                Assert.Contains(main.Units, u => u.ToString() == "Retort");
+        }
+
+        [Fact]
+        public void DeleteErasesTheChosenUnitAndCancelKeepsIt()
+        {
+            string root = NewRoot();
+            using (MainForm main = new MainForm(root))
+            {
+                main.tsbNew_Click(null, null);
+                main.tsbNew_Click(null, null);
+                main.Show();
+                UI.WhenShown("ListPCU", f => f.DialogResult = DialogResult.Cancel);
+                main.tsbDelete_Click(null, null);
+                Assert.Equal(2, main.Units.Count);
+
+                UI.WhenShown("ListPCU", f =>
+                {
+                    ((ListPCU)f).lbPCU.SelectedIndex = 1;
+                    UI.AnswerYes();
+                    UI.Call(f, "bDelete_Click");
+                });
+                main.tsbDelete_Click(null, null);
+                Assert.Single(main.Units);
+                Assert.False(Directory.Exists(Path.Combine(root, "Autoclave 2")));
+                Assert.True(Directory.Exists(Path.Combine(root, "Autoclave 1")));
+                main.Hide();
+            }
+        }
+
+        [Fact]
+        public void QuitIsRefusedWhileAUnitRuns()
+        {
+            string root = NewRoot();
+            MainForm main = new MainForm(root);
+            main.tsbNew_Click(null, null);
+            main.Show();
+            PCU unit = main.Units[0];
+            UI.Set(unit, "Status", Enum.Parse(UI.Get<object>(unit, "Status").GetType(), "RUNNING"));
+            main.Close();
+            Assert.False(main.IsDisposed);
+            UI.Set(unit, "Status", Enum.Parse(UI.Get<object>(unit, "Status").GetType(), "STOPPED"));
+            main.Close();
+            Assert.True(main.IsDisposed);
+        }
+    }
+}
