@@ -108,6 +108,7 @@ namespace FILEIO
         }
 
         public ushort MissionFlags { get { return BitConverter.ToUInt16(mission, 8); } }
+        public uint MissionPeriod { get { return BitConverter.ToUInt32(mission, 4); } }
 
         void Load()
         {
