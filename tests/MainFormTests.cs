@@ -26,12 +26,14 @@ namespace Tests
                 main.tsbNew_Click(null, null);
                 Assert.True(File.Exists(Path.Combine(root, "Autoclave 1", "setup.xml")));
                 Assert.True(File.Exists(Path.Combine(root, "Autoclave 2", "setup.xml")));
+                UI.ClearErrors(main);
             }
             using (MainForm main = new MainForm(root))
             {
                 Assert.Equal(new[] { "Autoclave 1", "Autoclave 2" }, main.Units.ConvertAll(u => u.ToString()).ToArray());
                 Assert.Equal(SECURITY.Security.PROGRAMMODE.LITE, UI.Get<SECURITY.Security.PROGRAMMODE>(main.Units[0], "ProgramMode"));
                 Assert.True(Directory.Exists(Path.Combine(root, MainForm.CertificateFolder)));
+                UI.ClearErrors(main);
             }
         }
 
@@ -61,9 +63,13 @@ namespace Tests
                 Assert.False(Directory.Exists(Path.Combine(root, "Autoclave 1")));
                 Assert.True(File.Exists(Path.Combine(root, "Retort", "setup.xml")));
                 main.Hide();
+                UI.ClearErrors(main);
             }
             using (MainForm main = new MainForm(root))
+            {
                 Assert.Contains(main.Units, u => u.ToString() == "Retort");
+                UI.ClearErrors(main);
+            }
         }
 
         [Fact]
@@ -90,6 +96,7 @@ namespace Tests
                 Assert.False(Directory.Exists(Path.Combine(root, "Autoclave 2")));
                 Assert.True(Directory.Exists(Path.Combine(root, "Autoclave 1")));
                 main.Hide();
+                UI.ClearErrors(main);
             }
         }
 
@@ -105,6 +112,7 @@ namespace Tests
             main.Close();
             Assert.False(main.IsDisposed);
             UI.Set(unit, "Status", Enum.Parse(UI.Get<object>(unit, "Status").GetType(), "STOPPED"));
+            UI.ClearErrors(main);
             main.Close();
             Assert.True(main.IsDisposed);
         }

@@ -52,7 +52,7 @@ namespace Tests
             Assert.NotEqual(0, Logger.MissionFlags & 0x8000);
             Assert.Equal(4660, start.Paired);
             Assert.Equal("Batch 7", process.Name);
-            start.Close();
+            UI.Dispose(start);
         }
 
         [Fact]
@@ -65,7 +65,7 @@ namespace Tests
             Assert.Equal("Transmission Rate Not Valid", UI.Get<ErrorProvider>(start, "epError").GetError(UI.Get<GroupBox>(start, "gbMission")));
             Assert.Equal(period, Logger.MissionPeriod);
             Assert.Equal(DialogResult.None, start.DialogResult);
-            start.Close();
+            UI.Dispose(start);
         }
 
         static Stop StopDialog(PROCESS process, bool download)
@@ -85,7 +85,7 @@ namespace Tests
             stop.bStop.PerformClick();
             Assert.Equal(DialogResult.OK, stop.DialogResult);
             Assert.NotEqual(0, Logger.MissionFlags & PeltaVia.MissionFlags.STOPPED);
-            stop.Close();
+            UI.Dispose(stop);
         }
 
         [Fact]
@@ -98,7 +98,7 @@ namespace Tests
             Stop stop = StopDialog(process, true);
             stop.bStop.PerformClick();
             Assert.True(UI.Pump(() => stop.DialogResult == DialogResult.OK, 20000));
-            stop.Close();
+            UI.Dispose(stop);
             // Eight words recorded; the marker at 5 repeats the reading before it.
             Assert.Equal(8, process.Temperatures.Count);
             Assert.Equal(10, (process.Temperatures[1].When - process.Temperatures[0].When).TotalSeconds, 3);
@@ -130,7 +130,7 @@ namespace Tests
             Assert.True(stop.bStop.Enabled);
             stop.bStop.PerformClick();
             Assert.Equal(DialogResult.OK, stop.DialogResult);
-            stop.Close();
+            UI.Dispose(stop);
         }
     }
 }

@@ -26,6 +26,30 @@ namespace Tests
             return true;
         }
 
+        /// <summary>
+        /// Stops the error icons' blink timers before disposing the control: in Mono such a timer
+        /// outlives a disposed form and throws from every later message loop.
+        /// </summary>
+        public static void Dispose(Control c)
+        {
+            ClearErrors(c);
+            if (c is Form)
+                ((Form)c).Close();
+            c.Dispose();
+        }
+
+        public static void ClearErrors(Control c)
+        {
+            for (Type t = c.GetType(); t != null; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Any))
+                    if (f.FieldType == typeof(ErrorProvider) && f.GetValue(c) != null)
+                        foreach (object error in Get<System.Collections.Hashtable>(f.GetValue(c), "controls").Values)
+                            if (Get<Timer>(error, "timer") != null)
+                                Get<Timer>(error, "timer").Stop();
+            foreach (Control child in c.Controls)
+                ClearErrors(child);
+        }
+
         public static void Pump(int ms)
         {
             Pump(() => false, ms);

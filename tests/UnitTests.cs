@@ -59,6 +59,7 @@ namespace Tests
         public void Dispose()
         {
             ((IDisposable)Pcu).Dispose();
+            UI.Dispose(Pcu);
             Host.Dispose();
             Environment.SetEnvironmentVariable("PCU_DEVICES", null);
         }
@@ -103,6 +104,7 @@ namespace Tests
                 PCU next = PCU.LoadFromConfiguration(unit.Folder, unit.Folder, SECURITY.Security.PROGRAMMODE.PRO);
                 Assert.NotNull(UI.Get<Receiver>(next, "Radio"));
                 ((IDisposable)next).Dispose();
+                UI.Dispose(next);
             }
         }
 
@@ -221,7 +223,7 @@ namespace Tests
             Assert.Equal("Lot 5", process.Name);
             Assert.Equal(121.11, process.N, 2);
             Assert.Equal(105, process.Cutoff);
-            start.Dispose();
+            UI.Dispose(start);
         }
 
         [Fact]

@@ -104,6 +104,7 @@ namespace ProcessMonitor
                     tslMessage.Text = "Stop the running processes before quitting";
                     return;
                 }
+            PressureReader.disconnect();
         }
 
         void InitializeComponent()
