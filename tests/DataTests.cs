@@ -82,6 +82,32 @@ namespace Tests
             data.Dispose();
         }
 
+        /// <summary>
+        /// The default printer is the PDF printer that .ci/run sets up; its files land in
+        /// $HOME/PDF.
+        /// </summary>
+        [Fact]
+        public void ReportIsPreviewedAndPrinted()
+        {
+            PROCESS p = Sample();
+            Data data = Show(p, Folder());
+            string pdf = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
+            int before = Directory.Exists(pdf) ? Directory.GetFiles(pdf, "*.pdf").Length : 0;
+            UI.WhenShown("DialogForm", f =>
+            {
+                UI.WhenShown("PrintPreviewDialog", preview =>
+                {
+                    Assert.NotNull(((PrintPreviewDialog)preview).Document);
+                    preview.Close();
+                });
+                f.AcceptButton.PerformClick();
+            });
+            UI.Call(data, "bPrint_Click");
+            data.PrintReport();
+            Assert.True(UI.Pump(() => Directory.Exists(pdf) && Directory.GetFiles(pdf, "*.pdf").Length > before, 20000));
+            data.Dispose();
+        }
+
         [Fact]
         public void CertificateButtonFollowsTheSensorsCertificate()
         {

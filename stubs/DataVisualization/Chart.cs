@@ -124,6 +124,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
             Serializer = new ChartSerializer(this);
             Printing = new PrintingManager(this);
             DoubleBuffered = true;
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
         }
 
         public void BeginInit() { }
@@ -178,10 +179,13 @@ namespace System.Windows.Forms.DataVisualization.Charting
                         g.DrawLine(pen, left, at(xMax, strip.IntervalOffset));
                         g.DrawString(strip.Text, Font, Brushes.Black, left.X + 2, left.Y - 14);
                     }
+                // Points beyond the axis limits are cut at the plot's edge.
+                g.SetClip(plot);
                 foreach (Series s in series)
                     if (s.Points.Count > 1)
                         using (Pen pen = new Pen(s.Color, 2))
                             g.DrawLines(pen, s.Points.ConvertAll(p => at(p.XValue, p.YValue)).ToArray());
+                g.ResetClip();
             }
         }
     }
