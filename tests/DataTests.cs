@@ -48,6 +48,8 @@ namespace Tests
             Data data = Show(p, Folder());
             Assert.Equal("Unit A- Retort 1", data.Text);
             Assert.Equal(6, UI.Get<Chart>(data, "chart1").Series["Temperatures"].Points.Count);
+            // The axis takes in the readings present when the window opens.
+            Assert.True(UI.Get<Chart>(data, "chart1").ChartAreas[0].AxisY.Maximum >= 122);
             Assert.Equal(6, UI.Get<DataGridView>(data, "dgvDataTemperature").Rows.Count);
             Assert.Equal(2, UI.Get<DataGridView>(data, "dgvDataPressure").Rows.Count);
             Assert.Equal(new F0Helper(p.F0).ToString(), UI.Get<TextBox>(data, "tbFinalF0").Text);

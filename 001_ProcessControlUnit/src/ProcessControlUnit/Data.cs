@@ -1716,8 +1716,9 @@ namespace ProcessControlUnit
             if (Process.Temperatures.Count > LastDataTemperatureCount)
             {
                 chart1.SuspendLayout();
-                // The current axis limits are the starting point. They only widen to take in new
-                // extremes and never shrink back.
+                // The current axis limits are the starting point, or the readings while a limit
+                // is still automatic. They only widen to take in new extremes and never shrink
+                // back.
                 double MaximumT = chart1.ChartAreas[0].AxisY.Maximum;
                 double MinimumT = chart1.ChartAreas[0].AxisY.Minimum;
                 double MaximumF = chart1.ChartAreas[1].AxisY.Maximum;
@@ -1725,11 +1726,11 @@ namespace ProcessControlUnit
                 for (int p = LastDataTemperatureCount; p < Process.Temperatures.Count; p++)
                 {
                     chart1.Series[0].Points.AddXY(Process.Temperatures[p].When.ToOADate(), Process.Temperatures[p].Temperature);
-                    if (!double.IsNaN(MaximumT) && Process.Temperatures[p].Temperature > MaximumT) MaximumT = Process.Temperatures[p].Temperature;
-                    if (!double.IsNaN(MinimumT) && Process.Temperatures[p].Temperature < MinimumT) MinimumT = Process.Temperatures[p].Temperature;
+                    if (double.IsNaN(MaximumT) || Process.Temperatures[p].Temperature > MaximumT) MaximumT = Process.Temperatures[p].Temperature;
+                    if (double.IsNaN(MinimumT) || Process.Temperatures[p].Temperature < MinimumT) MinimumT = Process.Temperatures[p].Temperature;
 
                     chart1.Series[1].Points.AddXY(Process.Temperatures[p].When.ToOADate(), Process.Temperatures[p].F0);
-                    if (!double.IsNaN(MaximumF) && Process.Temperatures[p].F0 > MaximumF) MaximumF = Process.Temperatures[p].F0;
+                    if (double.IsNaN(MaximumF) || Process.Temperatures[p].F0 > MaximumF) MaximumF = Process.Temperatures[p].F0;
 
 
                 }
