@@ -47,18 +47,14 @@ namespace Tests
                 main.tsbNew_Click(null, null);
                 main.Show();
                 PCU unit = main.Units[0];
+                UI.Call(unit, "tsslName_Click");
+                ToolStripTextBox box = (ToolStripTextBox)UI.Get<StatusStrip>(unit, "ssStatus").Items[1];
                 foreach (string name in new[] { "Autoclave 2", "Bad.", "Retort" })
                 {
-                    UI.Call(unit, "tsslName_Click");
-                    ToolStripTextBox box = (ToolStripTextBox)UI.Get<StatusStrip>(unit, "ssStatus").Items[1];
                     box.Text = name;
                     UI.Call(unit, "tstName_KeyDown", box, new KeyEventArgs(Keys.Return));
                     if (name != "Retort")
-                    {
                         Assert.Equal("Name Not Valid", UI.Get<ErrorProvider>(unit, "errorProvider1").GetError(box.Control));
-                        UI.Get<StatusStrip>(unit, "ssStatus").Items.Remove(box);
-                        UI.Get<ToolStripStatusLabel>(unit, "tsslName").Visible = true;
-                    }
                 }
                 Assert.False(Directory.Exists(Path.Combine(root, "Autoclave 1")));
                 Assert.True(File.Exists(Path.Combine(root, "Retort", "setup.xml")));

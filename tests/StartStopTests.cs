@@ -20,7 +20,7 @@ namespace Tests
             {
                 panel = pInterface.Controls.OfType<TSterilDiskInterface>().FirstOrDefault();
                 return panel != null && panel.GetCurrentStatus() == TSterilDiskInterface.STATUS.STS_IDLE;
-            }, 20000));
+            }, 20000), panel == null ? "no panel" : panel.GetCurrentStatus() + " " + UI.Get<Label>(panel, "lDType").Text);
             return panel;
         }
 

@@ -1291,6 +1291,8 @@ namespace ProcessControlUnit
 				}
 				tsslName.Visible = true;
 				ssStatus.Items.Remove(((ToolStripTextBox)sender));
+				// Disposed as well, so its hosted text box gets no paint once it is out of the strip.
+				((ToolStripTextBox)sender).Dispose();
 			}
 		}
 
