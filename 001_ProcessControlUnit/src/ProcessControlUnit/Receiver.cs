@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Threading;
 using USBHID;
 
@@ -36,7 +35,6 @@ namespace ProcessControlUnit
         public PAIRING PairingMode = PAIRING.START;
         public List<UInt16> Paired = new List<UInt16>();
         public Queue Inbox = new Queue();
-        Queue<byte[]> reports = new Queue<byte[]>();
         List<byte> stream = new List<byte>();
         Thread reader;
 
@@ -44,29 +42,7 @@ namespace ProcessControlUnit
         {
             this.usbhid = usbhid;
             usbhid.reopen();
-            StartReader();
-        }
-
-        void StartReader()
-        {
-            reader = new Thread(Read);
-            reader.IsBackground = true;
-            reader.Start(usbhid);
-        }
-
-        void Read(object device)
-        {
-            USB_HID h = (USB_HID)device;
-            IntPtr buffer = Marshal.AllocHGlobal(65);
-            int read = 0;
-            while (FILEIO.FileIO.ReadFile(h.IN, buffer, 65, ref read, IntPtr.Zero))
-            {
-                byte[] report = new byte[65];
-                Marshal.Copy(buffer, report, 0, report.Length);
-                lock (reports)
-                    reports.Enqueue(report);
-            }
-            Marshal.FreeHGlobal(buffer);
+            reader = usbhid.ReadStream(stream);
         }
 
         /// <summary>
@@ -86,19 +62,18 @@ namespace ProcessControlUnit
                     usbhid = null;
                     return Inbox.Count;
                 }
-                StartReader();
+                reader = usbhid.ReadStream(stream);
             }
-            lock (reports)
-                while (reports.Count > 0)
-                {
-                    byte[] report = reports.Dequeue();
-                    for (int i = 0; i < report[1] && i < 63; i++)
-                        stream.Add(report[2 + i]);
-                }
-            while (stream.Count > 0 && stream.Count > stream[0])
+            while (true)
             {
-                byte[] p = stream.GetRange(1, stream[0]).ToArray();
-                stream.RemoveRange(0, 1 + stream[0]);
+                byte[] p;
+                lock (stream)
+                {
+                    if (stream.Count == 0 || stream.Count <= stream[0])
+                        break;
+                    p = stream.GetRange(1, stream[0]).ToArray();
+                    stream.RemoveRange(0, 1 + stream[0]);
+                }
                 if (p.Length < 13)
                     continue;
                 ReceiveRebuild rb = new ReceiveRebuild();

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
-using System.Threading;
 using USBHID;
 
 namespace SolnoRel
@@ -15,8 +13,7 @@ namespace SolnoRel
         USB_HID usbhid;
         string[] paths = new string[0];
         List<byte> output = new List<byte>();
-        Queue<byte> input = new Queue<byte>();
-        Thread reader;
+        List<byte> input = new List<byte>();
 
         public string[] listDevices()
         {
@@ -51,29 +48,8 @@ namespace SolnoRel
                 usbhid = null;
                 return false;
             }
-            reader = new Thread(Read);
-            reader.IsBackground = true;
-            reader.Start(usbhid);
+            usbhid.ReadStream(input);
             return true;
-        }
-
-        /// <summary>
-        /// Takes the device's reports until its handle is closed.
-        /// </summary>
-        void Read(object device)
-        {
-            USB_HID h = (USB_HID)device;
-            IntPtr buffer = Marshal.AllocHGlobal(65);
-            byte[] report = new byte[65];
-            int read = 0;
-            while (FILEIO.FileIO.ReadFile(h.IN, buffer, report.Length, ref read, IntPtr.Zero))
-            {
-                Marshal.Copy(buffer, report, 0, report.Length);
-                lock (input)
-                    for (int i = 0; i < report[1] && i < 63; i++)
-                        input.Enqueue(report[2 + i]);
-            }
-            Marshal.FreeHGlobal(buffer);
         }
 
         public bool close()
@@ -112,7 +88,8 @@ namespace SolnoRel
             {
                 if (input.Count == 0)
                     return false;
-                b = input.Dequeue();
+                b = input[0];
+                input.RemoveAt(0);
             }
             return true;
         }
