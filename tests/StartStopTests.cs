@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using FILEIO;
 using MelviRix;
 using ProcessControlUnit;
+using System.Windows.Forms.DataVisualization.Charting;
 using Xunit;
 
 namespace Tests
@@ -91,24 +92,43 @@ namespace Tests
         [Fact]
         public void StopWithDownloadTakesTheRecordedReadingsIntoTheSavedProcess()
         {
-            // The mission the logger records: one reading every 10 s from now.
-            communication();
-            PROCESS process = new PROCESS();
-            process.Start();
-            Stop stop = StopDialog(process, true);
-            stop.bStop.PerformClick();
-            Assert.True(UI.Pump(() => stop.DialogResult == DialogResult.OK, 20000));
-            UI.Dispose(stop);
-            // Eight words recorded; the marker at 5 repeats the reading before it.
-            Assert.Equal(8, process.Temperatures.Count);
-            Assert.Equal(10, (process.Temperatures[1].When - process.Temperatures[0].When).TotalSeconds, 3);
-            Assert.Equal(process.Temperatures[4].Temperature, process.Temperatures[5].Temperature);
-            string folder = Path.Combine(Path.GetTempPath(), "stop-" + Guid.NewGuid().ToString("N"));
-            Assert.True(process.Save(folder));
-            Assert.Equal(8, PROCESS.Load(Path.Combine(folder, "LastProcess.xml")).Temperatures.Count);
+            // The mission the logger records: one reading every 10 s from 80 s ago.
+            DateTime epoch = communication(DateTime.Now.AddSeconds(-80));
+            ReceiverTests.Hearing("1212345678 4660 2030-06-30 121.5");
+            PCUSetup setup = Unit.Paired(4660);
+            setup.StopDevices = setup.DownloadRecordedData = true;
+            using (Unit unit = new Unit(setup))
+            {
+                unit.Start("Run 3", 4);
+                Assert.True(UI.Pump(() => unit.Process.Temperatures.Count >= 2, 5000));
+                UI.Call(unit.Pcu, "tsbData_Click");
+                UI.AnswerYes();
+                Action<Form> stop = null;
+                stop = f =>
+                {
+                    if (((Stop)f).bStop.Enabled)
+                        ((Stop)f).bStop.PerformClick();
+                    else
+                        UI.WhenShown("Stop", stop);
+                };
+                UI.WhenShown("Stop", stop);
+                UI.Call(unit.Pcu, "tsbStop_Click");
+                Assert.Equal("STOPPED", unit.Status);
+                Assert.NotEqual(0, Logger.MissionFlags & PeltaVia.MissionFlags.STOPPED);
+                // Eight words recorded; the marker at 5 repeats the reading before it.
+                PROCESS saved = PROCESS.Load(Path.Combine(unit.Folder, "Data", "LastProcess.xml"));
+                for (int i = 0; i < 8; i++)
+                    Assert.Single(saved.Temperatures, t => Math.Abs((t.When - epoch.AddSeconds(10 * i)).TotalSeconds) < 2);
+                Assert.Equal(unit.Process.Temperatures.Count, saved.Temperatures.Count);
+                Data graph = unit.Get<Data>("Graph");
+                Assert.True(graph.Visible);
+                Assert.Equal(unit.Process.Temperatures.Select(t => t.When.ToOADate()), UI.Get<Chart>(graph, "chart1").Series[0].Points.Select(p => p.XValue));
+                Assert.Equal(unit.Process.Temperatures.Count, UI.Get<DataGridView>(graph, "dgvDataTemperature").Rows.Count);
+                graph.Dispose();
+            }
         }
 
-        static void communication()
+        static DateTime communication(DateTime epoch)
         {
             SolnoRel.communication link = Devices.Link();
             PeltaVia.PeltaVia logger = PeltaVia.PeltaVia.GetPeltaVia(link);
@@ -116,9 +136,10 @@ namespace Tests
             logger.fastconnect();
             PeltaVia.VelvirexMission mission = logger.getMissionObject();
             mission.period = 10;
-            mission.epoch = DateTime.Now;
+            mission.epoch = epoch;
             logger.startMission(mission);
             link.getReaderPort().close();
+            return epoch;
         }
 
         [Fact]

@@ -817,6 +817,10 @@ namespace ProcessControlUnit
 			    return;
 			Process.Stop();
 			Process.Save(Root + "\\Data");
+			// The Data window only appends; downloaded readings sit between those it has drawn.
+			if (Graph != null)
+			    Graph.Dispose();
+			Graph = null;
 			EndProcess();
 		}
 		

@@ -75,7 +75,11 @@ namespace ProcessControlUnit
             {
                 if (Interface() != null)
                     TakeRecordedReadings(Interface().SDD);
+                // Setting DialogResult may close the dialog at once, and Stop_FormClosed waits
+                // for Serving.
+                Serving = false;
                 DialogResult = DialogResult.OK;
+                return;
             }
             Serving = false;
         }
