@@ -32,7 +32,7 @@ namespace ProcessControlUnit
             this.DownloadRecordedData = DownloadRecordedData;
             Text = "Stop";
             FormBorderStyle = FormBorderStyle.FixedDialog;
-            ClientSize = new System.Drawing.Size(StopDevices ? 300 : 260, StopDevices ? 380 : 110);
+            ClientSize = new System.Drawing.Size(StopDevices ? 300 : 260, StopDevices ? 400 : 110);
             lQuestion.Text = "Stop \"" + Process.Name + "\" ?";
             lQuestion.SetBounds(8, 8, 244, 20);
             lTarget.Text = "F0/PU " + new F0Helper(Process.F0) + " of target " + new F0Helper(Process.Target) + " (MM:SS)";
