@@ -39,12 +39,14 @@ namespace Tests
         public string Status { get { return Get<object>("Status").ToString(); } }
 
         /// <summary>
-        /// Starts a process through the unit's Start button and its dialog.
+        /// Starts a process through the unit's Start button and its dialog, left open for
+        /// openMs first.
         /// </summary>
-        public void Start(string title, int targetSeconds)
+        public void Start(string title, int targetSeconds, int openMs = 0)
         {
             UI.WhenShown("Start", f =>
             {
+                UI.Pump(openMs);
                 UI.Get<TextBox>(f, "tbTitle").Text = title;
                 UI.Get<NumericUpDown>(f, "nudTargetMM").Value = 0;
                 UI.Get<NumericUpDown>(f, "nudTargetSS").Value = targetSeconds;
@@ -176,6 +178,22 @@ namespace Tests
                 Assert.Equal("Run 2", PROCESS.Load(Path.Combine(unit.Folder, "Data", "LastProcess.xml")).Name);
                 Assert.True(unit.Get<Data>("Graph").Visible);
                 unit.Get<Data>("Graph").Dispose();
+            }
+        }
+
+        [Fact]
+        public void ReadingsHeardWhileTheStartDialogIsOpenStayOutOfTheProcess()
+        {
+            ReceiverTests.Hearing("1212345678 4660 2030-06-30 121.5");
+            using (Unit unit = new Unit(Unit.Paired(4660)))
+            {
+                // The receiver hears a packet a second; the dialog stays open 7 s.
+                unit.Start("Run 4", 40, 7000);
+                UI.Pump(2500);
+                List<TREAD> readings = unit.Process.Temperatures;
+                Assert.InRange(readings.Count, 1, (DateTime.Now - unit.Process.Started).TotalSeconds + 1);
+                Assert.All(readings, t => Assert.True(t.When >= unit.Process.Started));
+                Assert.Equal(readings.Count, readings.Select(t => t.When).Distinct().Count());
             }
         }
 

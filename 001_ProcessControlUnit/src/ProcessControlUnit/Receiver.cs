@@ -36,17 +36,21 @@ namespace ProcessControlUnit
         public List<UInt16> Paired = new List<UInt16>();
         public Queue Inbox = new Queue();
         List<byte> stream = new List<byte>();
+        List<DateTime> heard = new List<DateTime>();
+        DateTime served = DateTime.MinValue;
         Thread reader;
 
         public Receiver(USB_HID usbhid)
         {
             this.usbhid = usbhid;
             usbhid.reopen();
-            reader = usbhid.ReadStream(stream);
+            reader = usbhid.ReadStream(stream, heard);
         }
 
         /// <summary>
-        /// Rebuilds the whole packets received so far into Inbox and returns how many are queued.
+        /// Rebuilds the whole packets received so far into Inbox, each with the time its last byte
+        /// was heard, and returns how many are queued. The packets heard while Handle was not
+        /// called for more than 5 s (a dialog holding the unit's timer) are old news and dropped.
         /// A receiver that is gone leaves usbhid null.
         /// </summary>
         public int Handle()
@@ -62,19 +66,24 @@ namespace ProcessControlUnit
                     usbhid = null;
                     return Inbox.Count;
                 }
-                reader = usbhid.ReadStream(stream);
+                reader = usbhid.ReadStream(stream, heard);
             }
+            bool unserved = (DateTime.Now - served).TotalSeconds > 5;
+            served = DateTime.Now;
             while (true)
             {
                 byte[] p;
+                DateTime when;
                 lock (stream)
                 {
                     if (stream.Count == 0 || stream.Count <= stream[0])
                         break;
                     p = stream.GetRange(1, stream[0]).ToArray();
+                    when = heard[stream[0]];
+                    heard.RemoveRange(0, 1 + stream[0]);
                     stream.RemoveRange(0, 1 + stream[0]);
                 }
-                if (p.Length < 13)
+                if (p.Length < 13 || unserved)
                     continue;
                 ReceiveRebuild rb = new ReceiveRebuild();
                 rb.endpoint = p[0];
@@ -83,7 +92,7 @@ namespace ProcessControlUnit
                 rb.id = BitConverter.ToUInt16(p, 3);
                 rb.serial = BitConverter.ToUInt32(p, 5);
                 rb.expiry = new DateTime(2000, 1, 1).AddSeconds(BitConverter.ToUInt32(p, 9));
-                rb.when = DateTime.Now;
+                rb.when = when;
                 rb.data = new byte[p.Length - 13];
                 Array.Copy(p, 13, rb.data, 0, rb.data.Length);
                 if (Mode != MODE.PAIRED || Paired.Contains(rb.id))
