@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using ProcessMonitor;
@@ -37,6 +38,22 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A double-click on the unit's name, as its status strip takes it from the mouse, then
+        /// the name typed and Enter pressed in the box that opens.
+        /// </summary>
+        static ToolStripTextBox Rename(PCU unit, string name)
+        {
+            StatusStrip strip = UI.Get<StatusStrip>(unit, "ssStatus");
+            Rectangle bounds = strip.Items[1].Bounds;
+            foreach (string step in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
+                UI.Call(strip, step, new MouseEventArgs(MouseButtons.Left, 2, bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2, 0));
+            ToolStripTextBox box = (ToolStripTextBox)strip.Items[1];
+            box.Text = name;
+            UI.Call(box.Control, "OnKeyDown", new KeyEventArgs(Keys.Return));
+            return box;
+        }
+
         [Fact]
         public void RenameMovesTheFolderAndRefusesABadName()
         {
@@ -47,15 +64,17 @@ namespace Tests
                 main.tsbNew_Click(null, null);
                 main.Show();
                 PCU unit = main.Units[0];
-                UI.Call(unit, "tsslName_Click");
-                ToolStripTextBox box = (ToolStripTextBox)UI.Get<StatusStrip>(unit, "ssStatus").Items[1];
-                foreach (string name in new[] { "Autoclave 2", "Bad.", "Retort" })
+                ToolStripTextBox box = Rename(unit, "Autoclave 1");
+                Assert.True(box.IsDisposed);
+                Assert.True(Directory.Exists(Path.Combine(root, "Autoclave 1")));
+                foreach (string name in new[] { "Autoclave 2", "Bad." })
                 {
-                    box.Text = name;
-                    UI.Call(unit, "tstName_KeyDown", box, new KeyEventArgs(Keys.Return));
-                    if (name != "Retort")
-                        Assert.Equal("Name Not Valid", UI.Get<ErrorProvider>(unit, "errorProvider1").GetError(box.Control));
+                    box = Rename(unit, name);
+                    Assert.Equal("Name Not Valid", UI.Get<ErrorProvider>(unit, "errorProvider1").GetError(box.Control));
+                    box.Text = unit.ToString();
+                    UI.Call(box.Control, "OnKeyDown", new KeyEventArgs(Keys.Return));
                 }
+                Rename(unit, "Retort");
                 Assert.False(Directory.Exists(Path.Combine(root, "Autoclave 1")));
                 Assert.True(File.Exists(Path.Combine(root, "Retort", "setup.xml")));
                 main.Hide();

@@ -117,6 +117,7 @@ namespace ProcessControlUnit
             this.tsslName.Name = "tsslName";
             this.tsslName.Size = new System.Drawing.Size(122, 19);
             this.tsslName.Spring = true;
+            this.tsslName.DoubleClickEnabled = true;
             this.tsslName.DoubleClick += new System.EventHandler(this.tsslName_Click);
             // 
             // tsslLastReceived
@@ -1270,7 +1271,7 @@ namespace ProcessControlUnit
 			    return;
 			errorProvider1.Clear();
 			string t = ((ToolStripTextBox)sender).Text;
-			if (!IsValidName(t))
+			if (tsslName.Text != t && !IsValidName(t))
 			{
 				errorProvider1.SetError(((ToolStripTextBox)sender).Control, "Name Not Valid");
 				((ToolStripTextBox)sender).Focus();
