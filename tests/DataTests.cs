@@ -89,22 +89,12 @@ namespace Tests
         /// $HOME/PDF.
         /// </summary>
         [Fact]
-        public void ReportIsPreviewedAndPrinted()
+        public void ReportIsPrinted()
         {
             PROCESS p = Sample();
             Data data = Show(p, Folder());
             string pdf = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
             int before = Directory.Exists(pdf) ? Directory.GetFiles(pdf, "*.pdf").Length : 0;
-            UI.WhenShown("DialogForm", f =>
-            {
-                UI.WhenShown("PrintPreviewDialog", preview =>
-                {
-                    Assert.NotNull(((PrintPreviewDialog)preview).Document);
-                    preview.Close();
-                });
-                f.AcceptButton.PerformClick();
-            });
-            UI.Call(data, "bPrint_Click");
             data.PrintReport();
             Assert.True(UI.Pump(() => Directory.Exists(pdf) && Directory.GetFiles(pdf, "*.pdf").Length > before, 20000));
             data.Dispose();

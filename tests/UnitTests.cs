@@ -245,6 +245,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ATwentyFourHourLengthReopensAsTwentyFourHours()
+        {
+            PROCESS process = new PROCESS { Name = "Lot 6", MaximumDuration = TimeSpan.FromHours(24) };
+            Start start = new Start(process, false, SECURITY.Security.PROGRAMMODE.PRO, true);
+            start.Show();
+            Assert.Equal(24, UI.Get<NumericUpDown>(start, "nud2HH").Value);
+            UI.Call(start, "bStart_Click");
+            Assert.Equal(TimeSpan.FromHours(24), process.MaximumDuration);
+            UI.Dispose(start);
+        }
+
+        [Fact]
         public void ArchiveOpensASavedProcessAndAnUnreadableFileGivesAnEmptyOne()
         {
             Environment.SetEnvironmentVariable("PCU_DEVICES", null);

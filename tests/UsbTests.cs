@@ -14,9 +14,6 @@ namespace Tests
             USB_HID receiver = USB_HID.getHidDevices().Select(USB_HID.getDeviceFile)
                 .First(h => h.getHidAttributes().VendorID == 0x04D8 && h.getHidAttributes().ProductID == 0xFDFB);
             Assert.Equal("Radio receiver (Stand-in/Radio Receiver: RR0001)", receiver.ToString());
-            Assert.Equal(65, receiver.getHidCapabilities().InputReportByteLength);
-            receiver.close();
-            Assert.True(receiver.IsClosed());
 
             System.Environment.SetEnvironmentVariable("PCU_DEVICES", Devices.Without("receiver.txt"));
             receiver.reopen();

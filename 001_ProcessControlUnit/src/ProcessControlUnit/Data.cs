@@ -2136,7 +2136,7 @@ namespace ProcessControlUnit
 
             int H = (int)g.MeasureString(T, StaticTitlesFont).Height;
             Y += H;
-            PrintTitleValue(g, new Rectangle(r.Left, r.Top + Y, r.Width / 3, H), StaticTitlesFont, StaticValuesFont, "Autoclave", Process.Name);
+            PrintTitleValue(g, new Rectangle(r.Left, r.Top + Y, r.Width / 3, H), StaticTitlesFont, StaticValuesFont, "Autoclave", Unit);
             PrintTitleValue(g, new Rectangle(r.Left + r.Width / 3, r.Top + Y, r.Width / 3, H), StaticTitlesFont, StaticValuesFont, lDSerialNumber.Text, tbDSerialNumber.Text);
             // The expiry box is shaded salmon when calibration expired before the run started.
             if (Process.SenderExpiry < Process.Started)

@@ -84,8 +84,8 @@ namespace ProcessControlUnit
                 nudMM.Value = (decimal)Process.Rate.Minutes;
                 // The hours boxes have a maximum of 24, so larger hour counts are clamped to keep
                 // Value from going out of range.
-                nudHH.Value = Math.Min(24,(decimal)Process.Rate.Hours);
-                nud2HH.Value = Math.Min(24, (decimal)Process.MaximumDuration.Hours);
+                nudHH.Value = Math.Min(24,(decimal)(int)Process.Rate.TotalHours);
+                nud2HH.Value = Math.Min(24, (decimal)(int)Process.MaximumDuration.TotalHours);
                 nud2MM.Value = (decimal)Process.MaximumDuration.Minutes;
                 tbN.Text = Process.N.ToString("#0.00");
                 tbZ.Text = Process.Z.ToString("##0.00");
