@@ -102,6 +102,11 @@ namespace Tests
                 unit.Start("Run 3", 4);
                 Assert.True(UI.Pump(() => unit.Process.Temperatures.Count >= 2, 5000));
                 UI.Call(unit.Pcu, "tsbData_Click");
+                // A reading that comes while the window is open has its chart drawn again.
+                bool drawn = false;
+                UI.Get<Chart>(unit.Get<Data>("Graph"), "chart1").Invalidated += (s, e) => drawn = true;
+                int heard = unit.Process.Temperatures.Count;
+                Assert.True(UI.Pump(() => unit.Process.Temperatures.Count > heard, 5000) && UI.Pump(() => drawn, 1000));
                 UI.AnswerYes();
                 Action<Form> stop = null;
                 stop = f =>

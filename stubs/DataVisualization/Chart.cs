@@ -56,7 +56,10 @@ namespace System.Windows.Forms.DataVisualization.Charting
     [Serializable]
     public class DataPointCollection : List<DataPoint>
     {
-        public void AddXY(double x, double y) { Add(new DataPoint { XValue = x, YValue = y }); }
+        // The chart that shows these points draws again when they are added or cleared.
+        [NonSerialized] internal Chart Chart;
+        public void AddXY(double x, double y) { Add(new DataPoint { XValue = x, YValue = y }); if (Chart != null) Chart.Invalidate(); }
+        public new void Clear() { base.Clear(); if (Chart != null) Chart.Invalidate(); }
     }
 
     [Serializable]
@@ -72,7 +75,9 @@ namespace System.Windows.Forms.DataVisualization.Charting
     public class NamedCollection<T> : List<T>
     {
         Func<T, string> name;
-        public NamedCollection(Func<T, string> name) { this.name = name; }
+        Action<T> added;
+        public NamedCollection(Func<T, string> name, Action<T> added = null) { this.name = name; this.added = added; }
+        public new void Add(T item) { base.Add(item); if (added != null) added(item); }
         public T this[string key] { get { return Find(x => name(x) == key); } }
     }
 
@@ -113,7 +118,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
     {
         static readonly Color[] Palette = { Color.SteelBlue, Color.DarkOrange, Color.SeaGreen, Color.Crimson };
         public NamedCollection<ChartArea> ChartAreas = new NamedCollection<ChartArea>(a => a.Name);
-        public NamedCollection<Series> Series = new NamedCollection<Series>(s => s.Name);
+        public NamedCollection<Series> Series;
         public List<string> Titles = new List<string>();
         public BorderSkin BorderSkin = new BorderSkin();
         public ChartSerializer Serializer;
@@ -121,6 +126,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
         public Chart()
         {
+            Series = new NamedCollection<Series>(s => s.Name, s => s.Points.Chart = this);
             Serializer = new ChartSerializer(this);
             Printing = new PrintingManager(this);
             DoubleBuffered = true;
