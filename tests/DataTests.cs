@@ -81,6 +81,27 @@ namespace Tests
             Assert.Equal(122, sheet.GetRow(header + 4).GetCell(1).NumericCellValue, 2);
             Assert.Equal(2.4, sheet.GetRow(header + 2).GetCell(5).NumericCellValue, 2);
             Assert.Equal(sheet.LastRowNum, header + 6);
+
+            // Saved over the file while another program holds it: the failure is what is shown.
+            string shown = null;
+            using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                UI.WhenShown("DialogForm", f =>
+                {
+                    UI.WhenShown("MessageBoxForm", replace =>
+                    {
+                        replace.DialogResult = DialogResult.Yes;
+                        UI.WhenShown("MessageBoxForm", m =>
+                        {
+                            shown = m.Text;
+                            m.DialogResult = DialogResult.OK;
+                        });
+                    });
+                    f.AcceptButton.PerformClick();
+                });
+                UI.Call(data, "bExport_Click");
+            }
+            Assert.Equal("Exception", shown);
             data.Dispose();
         }
 

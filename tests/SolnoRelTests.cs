@@ -44,6 +44,13 @@ namespace Tests
             connect.size = 46;
             connect.contentWriteUInt16(0x1234, 2);
             Assert.Equal(0x1234, connect.model);
+
+            // A 24-byte JUMBO mission holds averages1 where stop would be.
+            packetNET_JUMBO_START_MISSION mission = new packetNET_JUMBO_START_MISSION();
+            mission.size = 24;
+            mission.contentWriteUInt16(5, 22);
+            Assert.Equal(5, mission.averages1);
+            Assert.Equal(uint.MaxValue, mission.stop);
         }
     }
 }

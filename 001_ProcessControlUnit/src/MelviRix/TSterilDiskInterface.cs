@@ -381,14 +381,15 @@ namespace MelviRix
 
         /// <summary>
         /// Back on the UI thread, the reader serial replaces the "Downloading" title and polling
-        /// resumes from IDLE.
+        /// resumes from IDLE, or from UNLINKED when the reader was dropped meanwhile.
         /// </summary>
         private void bwDownload_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             String Serial = "";
-            SDI.GetSerialNumber( out Serial );
+            if( SDI != null )
+                SDI.GetSerialNumber( out Serial );
             gbInfo.Text = Serial;
-            this.Status = STATUS.STS_IDLE;
+            this.Status = SDI != null ? STATUS.STS_IDLE : STATUS.STS_UNLINKED;
         }
 
         /// <summary>
@@ -741,9 +742,9 @@ namespace MelviRix
                             this.Status = STATUS.STS_DEVICE_CONNECTED;
                         else
                             Idle_Retry++;
-                        if( Idle_Retry > 2 )
-                            this.Status = STATUS.STS_WAIT_DEVICE;
                     }
+                    if( Idle_Retry > 2 )
+                        this.Status = STATUS.STS_WAIT_DEVICE;
                     Idle_Counter++;
                     break;
             }

@@ -485,6 +485,8 @@ public override uint TotalAcq { get { return totalAcq; } }
 	/// </summary>
 	public override double celsiusToCounts(double celsius)
 	{
+		// An RTD gives R/R0 straight from the temperature, and has no parallel resistor.
+		if( isPT() ) return (celsiusToCountsHelperRTD(celsius) / comparisonResistor) * unitCount;
 		double targetReading = 1.0 / (celsius + 273.15);
 		double A; double B = -10;
 		while( celsiusToCountsHelper(B) > targetReading ) B -= 10;
@@ -500,7 +502,6 @@ public override uint TotalAcq { get { return totalAcq; } }
 		}
 
 		A = (B + C) / 2; A = Math.Exp(A);
-		// When parallelResistor is 0, 1/parallelResistor is infinite and A becomes 0.
 		A = 1 / ((1/A) + (1/parallelResistor));
 		return (A / comparisonResistor) * unitCount;
 	}
@@ -539,8 +540,8 @@ private byte communicationAddress
 
 /// <summary>
 /// Reads the whole E2ROM in 256-byte packets, one sequence number per packet. A timeout repeats the
-/// same sequence and never gives up, and other errors propagate. The buffer is sized from
-/// e2romSize, which must be set by a connect beforehand.
+/// same sequence, 6 tries in all before it is rethrown, and other errors propagate. The buffer is
+/// sized from e2romSize, which must be set by a connect beforehand.
 /// </summary>
 private bool readE2ROM()
 {
@@ -551,6 +552,7 @@ private bool readE2ROM()
 
 	ushort seqN = 0;
 	uint E2i = 0;
+	int retry = 0;
 	if( progress != null ) progress.showProgressStart((int) e2romSize);
 	try { while( E2i < e2romSize ) {
 			tx.sequence = seqN;
@@ -562,8 +564,9 @@ private bool readE2ROM()
 				}
 				if( progress != null) progress.showProgress((int) E2i);
 				seqN++;
+				retry = 0;
 			}
-			catch(SolnoRel.errorTIMEOUT) { }
+			catch(SolnoRel.errorTIMEOUT e) { if( ++retry > 5 ) throw e; }
 		}
 		// The coefficients are decoded only after every byte has arrived.
 		coeffsFromE2ROM();
@@ -580,7 +583,8 @@ private bool readE2ROM()
 /// <summary>
 /// Writes the second part of the E2ROM, starting at byte 512 with sequence 8. Eight 64-byte packets
 /// cover bytes 0 to 511, so the byte offset always equals sequence * 64. Bytes past e2romSize are
-/// padded with 0xff. A timeout resends the same sequence.
+/// padded with 0xff. A timeout resends the same bytes under the same sequence, 6 tries in all
+/// before it is rethrown.
 /// </summary>
 public override void writeE2Rom2()
 {
@@ -589,6 +593,7 @@ public override void writeE2Rom2()
 
 	ushort seqN = 8;
 	uint E2i = 512;
+	int retry = 0;
 	while( E2i < e2romSize ) {
 		tx.sequence = seqN;
 		for(int i = 0; i < 64; i++) {
@@ -598,8 +603,9 @@ public override void writeE2Rom2()
 		try {
 			communication.exchangePacket(tx, rx, 2000);
 			seqN++;
+			retry = 0;
 		}
-		catch(SolnoRel.errorTIMEOUT) { }
+		catch(SolnoRel.errorTIMEOUT e) { E2i = (uint) seqN * 64; if( ++retry > 5 ) throw e; }
 	}
 }
 
@@ -612,6 +618,7 @@ private bool writeE2ROM()
 
 	ushort seqN = 0;
 	uint E2i = 0;
+	int retry = 0;
 	// Calibration fields are copied into the image first, so the device receives the current
 	// coefficients.
 	coeffsToE2ROM();
@@ -628,8 +635,10 @@ private bool writeE2ROM()
 				communication.exchangePacket(tx, rx, 2000);
 				if( progress != null ) progress.showProgress((int) E2i);
 				seqN++;
+				retry = 0;
 			}
-			catch(SolnoRel.errorTIMEOUT) { }
+			// The block is sent again from its start, under the same sequence.
+			catch(SolnoRel.errorTIMEOUT e) { E2i = (uint) seqN * 64; if( ++retry > 5 ) throw e; }
 		}
 		writeE2Rom2();
 		retval = true;
@@ -871,7 +880,7 @@ private bool FixFromReset()
 {
 	if( currentMission.flags != 0 ) return false;
 	uint acqs = 0;
-	for(; acqs < FLASH.Length / 2; acqs++) {
+	for(; acqs < FLASH.Length / 4; acqs++) {
 		VelvirexRead reading = getLoggedReading((ushort) acqs);
 		if( (reading == null) || (reading.value[0] == 0xffff) ) break;
 	}
@@ -1099,9 +1108,9 @@ public override ushort stopMission()
 	SolnoRel.packetNET_STOP_MISSION tx = new SolnoRel.packetNET_STOP_MISSION();
 	SolnoRel.packetNET_STOP_MISSION rx = new SolnoRel.packetNET_STOP_MISSION();
 	
-	// A timeout is ignored, and the flags in the unchanged rx object are returned.
+	// A timeout is passed on, so the caller does not take the mission as stopped.
 	try { communication.exchangePacket(tx, rx, 1000); }
-	catch(SolnoRel.errorTIMEOUT) { }
+	catch(SolnoRel.errorTIMEOUT e) { throw e; }
 
 	return rx.flags;
 }
@@ -1129,8 +1138,7 @@ public override VelvirexRead getLoggedReading(ushort N)
 		uint acc = 1;
 		do {
 			N--;
-			// The offset is cast to ushort, so it wraps once N * 4 exceeds 65535.
-			ofs = (ushort) (N * 4);
+			ofs = (uint) N * 4;
 			value1 = FLASH[1 + ofs]; value1 <<= 8; value1 |= FLASH[0 + ofs];
 			value2 = FLASH[3 + ofs]; value2 <<= 8; value2 |= FLASH[2 + ofs];
 			acc++;

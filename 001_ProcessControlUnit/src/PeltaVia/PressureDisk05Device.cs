@@ -225,6 +225,7 @@ namespace PeltaVia
 
             UInt32 j;
             ushort i = 8;
+            int retry = 0;
             //Head
             for (j = 512; j < e2romSize;)
             {
@@ -240,9 +241,14 @@ namespace PeltaVia
                 {
                     communication.exchangePacket(p, a, 2000);
                     i++;
+                    retry = 0;
                 }
                 catch (errorTIMEOUT e)
                 {
+                    // The block is filled again from its start, under the same sequence; six
+                    // tries in all.
+                    j = (UInt32)i * 64;
+                    if (++retry > 5) throw e;
                 }
             }
         }
@@ -258,6 +264,7 @@ namespace PeltaVia
             E2ROM = new Byte[e2romSize];
 			ushort sequence = 0;
 			uint j=0;
+			int retry = 0;
 
 			if (progress != null)
 				progress.showProgressStart((int)e2romSize);
@@ -273,17 +280,18 @@ namespace PeltaVia
 						communication.exchangePacket(p1, p2, 1000);
 
 						// Each read reply supplies 256 bytes; a timeout repeats the same sequence
-						// number.
+						// number, six tries in all.
 						for(int i = 0;i < 256 && j < e2romSize;i++)
 							E2ROM[j++] = p2.content[i];
 						
 						if(progress !=null)
 							progress.showProgress((int)j);
 						sequence++;
+						retry = 0;
 					}
 					catch (errorTIMEOUT e)
                     {
-                        
+                        if (++retry > 5) throw e;
                     }
 				}
 
@@ -521,6 +529,10 @@ namespace PeltaVia
 		/// </summary>
 		public override double celsiusToCounts(double celsius)
 		{
+			// A platinum sensor gives R/R0 straight from the temperature, with no parallel
+			// resistor.
+			if (isPT())
+				return celsiusToCountsHelperRTD(celsius) / comparisonResistor * unitCount;
 			double val = 1 / (celsius + 273.15);
 
 			double low = -10;
@@ -549,8 +561,6 @@ namespace PeltaVia
 			double res = (high + low) / (double)2;
 			res = Math.Exp(res);
 
-			// parallelResistor is 0 for PT sensors, making 1/parallelResistor infinite and this
-			// expression 0.
 			res = 1 / (1 / res + 1 / parallelResistor);
 			return res / comparisonResistor * unitCount;
 		}
@@ -609,9 +619,7 @@ namespace PeltaVia
 		public override VelvirexRead getLoggedReading(UInt16 N)
             {
 
-                // The check also rejects the last 4-byte slot of FLASH, not only indexes past the
-                // end.
-                if (FLASH == null || N * 4 + 4 >= FLASH.Length)
+                if (FLASH == null || N * 4 + 4 > FLASH.Length)
 			return null;
 
             uint counter = N;
@@ -638,7 +646,7 @@ namespace PeltaVia
                 for (b = 1; (counter > (uint)(0)) && (b < (uint)(5)); ++b)
                 {
                     counter--;
-                    Ncounter = (ushort)(counter * (uint)(4));
+                    Ncounter = counter * (uint)(4);
 
                     ch += BitConverter.ToUInt16(FLASH, (int)(Ncounter));
                     tot += BitConverter.ToInt16(FLASH, 2 + (int)(Ncounter));
@@ -811,6 +819,7 @@ namespace PeltaVia
 			}
 			catch (Exception exc)
 			{
+				throw exc;
 			}
 			return r.flags;
 		}
@@ -883,8 +892,8 @@ namespace PeltaVia
             // e2romSize from the reply above.
             readE2ROM();
 
-			//Read Current Mission
-			currentMission = getMission();
+			//Read Current Mission; a failed read leaves the empty mission that getMission sets
+			getMission();
 
 			/* Perform first Battery Level Reading */
 			try

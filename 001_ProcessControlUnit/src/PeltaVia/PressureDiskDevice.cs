@@ -294,6 +294,7 @@ namespace PeltaVia
             // Writing therefore starts at OFS_ADDRESS and leaves the serial and calibration block
             // below 512 untouched.
             uint ofs = 512;
+            int retry = 0;
             while (ofs < this.e2romSize)
             {
                 wr.sequence = sequence;
@@ -318,9 +319,17 @@ namespace PeltaVia
                     this.communication.exchangePacket(wr, wr_reply, 2000);
                     // The sequence advances only after the device acknowledges the packet.
                     sequence++;
+                    retry = 0;
                 }
-                catch (errorTIMEOUT)
+                catch (errorTIMEOUT e)
                 {
+                    // The block is filled again from its start, under the same sequence; six
+                    // tries in all.
+                    ofs = (uint)sequence * 64;
+                    if (++retry > 5)
+                    {
+                        throw e;
+                    }
                 }
             }
  
@@ -341,6 +350,7 @@ namespace PeltaVia
             ushort sequence = 0;
             uint ofs = 0;
             int i;
+            int retry = 0;
             if (this.progress != null)
             {
                 this.progress.showProgressStart((int)this.e2romSize);
@@ -354,8 +364,7 @@ namespace PeltaVia
                     try
                     {
                         // A timed-out packet leaves sequence and ofs unchanged, so the same
-                        // 256-byte block is requested again on the next pass. There is no retry
-                        // limit here.
+                        // 256-byte block is requested again on the next pass, six tries in all.
                         this.communication.exchangePacket(rd, rd_reply, 1000);
 
                         for (i = 0; i < 256; i++)
@@ -376,9 +385,14 @@ namespace PeltaVia
                         }
 
                         sequence++;
+                        retry = 0;
                     }
-                    catch (errorTIMEOUT)
+                    catch (errorTIMEOUT e)
                     {
+                        if (++retry > 5)
+                        {
+                            throw e;
+                        }
                     }
                 }
 
@@ -711,7 +725,13 @@ namespace PeltaVia
         {
             // The inverse: this finds y = ln(R) whose helper polynomial equals 1/T in kelvin. lb
             // and rb widen by 10 until they bracket the target, then at most 1000 bisection steps
-            // narrow the bracket to 1e-6.
+            // narrow the bracket to 1e-6. An RTD gives R/R0 straight from the temperature, with no
+            // parallel resistor.
+            if (this.isPT())
+            {
+                return (this.celsiusToCountsHelperRTD(celsius) / this.comparisonResistor) * this.unitCount;
+            }
+
             double x = 1 / (celsius + 273.15);
             double lb = -10;
             double rb = 10;
@@ -828,7 +848,7 @@ namespace PeltaVia
 
             // Each record is 4 bytes: a 16-bit value, then a 16-bit second word, both
             // little-endian. Record N starts at N * 4. For example, N = 3 reads bytes 12 to 15.
-            if ((N * 4) + 4 >= this.FLASH.Length)
+            if ((N * 4) + 4 > this.FLASH.Length)
             {
                 return null;
             }
@@ -1038,9 +1058,10 @@ namespace PeltaVia
             }
             catch (Exception)
             {
+                // A failed stop is passed on, so the caller does not take the mission as stopped.
+                throw;
             }
 
-            // On failure, the flags of the unfilled reply are returned.
             return reply.flags;
         }
 
@@ -1121,7 +1142,8 @@ namespace PeltaVia
             ret = (int)reply.source;
             // The calibration read must follow the handshake, which supplies e2romSize.
             this.readE2ROM();
-            this.currentMission = this.getMission();
+            // A failed read leaves the empty mission that getMission sets.
+            this.getMission();
             try
             {
                 this.GetBatteryLevel();
@@ -1305,8 +1327,7 @@ namespace PeltaVia
                     }
                     catch (errorTIMEOUT e)
                     {
-                        // A packet is tried up to 6 times before the timeout is rethrown. Unlike
-                        // readE2ROM, this loop does not retry forever.
+                        // A packet is tried up to 6 times before the timeout is rethrown.
                         if (s >= 5)
                         {
                             throw e;

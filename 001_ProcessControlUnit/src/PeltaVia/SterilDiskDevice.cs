@@ -166,13 +166,13 @@ namespace PeltaVia {
     	{
     		if(E2MaxCount == 0xffff)
     			return Double.NaN;
-	    	return countsToCelsiusNTC(E2MaxCount);
+	    	return countsToCelsius(E2MaxCount);
 	    }
 	    else
 	    {
     		if(E2MinCount == 0xffff)
     			return Double.NaN;
-    		return countsToCelsiusRTD(E2MinCount);
+    		return countsToCelsius(E2MinCount);
     	}
     }
     /// <summary>
@@ -184,13 +184,13 @@ namespace PeltaVia {
     	{
     		if(E2MinCount == 0xffff)
     			return Double.NaN;
-	    	return countsToCelsiusNTC(E2MinCount);
+	    	return countsToCelsius(E2MinCount);
 	    }
 	    else
 	    {
     		if(E2MaxCount == 0xffff)
     			return Double.NaN;
-    		return countsToCelsiusRTD(E2MaxCount);
+    		return countsToCelsius(E2MaxCount);
     	}
     }
     /// <summary>
@@ -610,6 +610,9 @@ namespace PeltaVia {
     /// </summary>
     public override double celsiusToCounts(double celsius)
     {
+      // A platinum sensor gives R/R0 straight from the temperature, with no parallel resistor.
+      if (isPT())
+        return celsiusToCountsHelperRTD(celsius)/comparisonResistor*unitCount;
       double x = 1/(celsius+273.15);
       // trova due limiti
       double xlowest = -10;
@@ -675,6 +678,7 @@ namespace PeltaVia {
       E2ROM = new byte[e2romSize];
       ushort sequence = 0;
       uint FLASHpointer = 0;
+      int retry = 0;
 
       if (progress != null)
       	progress.showProgressStart((int)e2romSize);
@@ -693,8 +697,11 @@ namespace PeltaVia {
           if (progress != null)
 	     progress.showProgress((int)FLASHpointer);
             sequence++;
+            retry = 0;
           }
-          catch (errorTIMEOUT) {
+          catch (errorTIMEOUT e) {
+            // Each block gets six tries.
+            if (++retry > 5) throw e;
           }
         }
 
@@ -710,7 +717,7 @@ namespace PeltaVia {
     /// <summary>
     /// Second half of the write, from byte 0x200, in 64-byte packets. The sequence starts at
     /// 0x200/64 = 8 so that it matches the block address. Space past e2romSize is filled with 0xFF.
-    /// A timeout resends the same block.
+    /// A timeout resends the same block, six tries in all before it is rethrown.
     /// </summary>
     public override void writeE2Rom2()
     {
@@ -718,6 +725,7 @@ namespace PeltaVia {
       packetNET_WRITE_E2ROM r = new packetNET_WRITE_E2ROM();
       ushort sequence = 0x200/64;
       uint FLASHpointer = 0x200;
+      int retry = 0;
 
       while (FLASHpointer < e2romSize) {
 
@@ -730,8 +738,12 @@ namespace PeltaVia {
           try {
             communication.exchangePacket(t, r, 2000);
             sequence++;
+            retry = 0;
           }
-          catch (errorTIMEOUT) {
+          catch (errorTIMEOUT e) {
+            // The block is filled again from its start, under the same sequence.
+            FLASHpointer = (uint)sequence*64;
+            if (++retry > 5) throw e;
           }
       }
     }
@@ -746,6 +758,7 @@ namespace PeltaVia {
 
       ushort sequence = 0;
       uint FLASHpointer = 0;
+      int retry = 0;
 
 
       coeffsToE2ROM();
@@ -766,8 +779,11 @@ namespace PeltaVia {
             if (progress != null)
 	     		progress.showProgress((int)FLASHpointer);
             sequence++;
+            retry = 0;
           }
-          catch (errorTIMEOUT) {
+          catch (errorTIMEOUT e) {
+            FLASHpointer = (uint)sequence*64;
+            if (++retry > 5) throw e;
           }
         }
         writeE2Rom2();
@@ -1191,7 +1207,8 @@ namespace PeltaVia {
 	        t.time = mission.time;
 	        t.next = mission.next;
 	        t.averages1 = mission.averages1;
-	        t.stop = mission.stop;
+	        // JUMBO devices take stop as an absolute value: the mission's stop counts from start.
+	        t.stop = mission.start + mission.stop;
 	        t.checkPeriod = ((SterilDiskMission)mission).checkPeriod;
 	        t.checkTrigger = ((SterilDiskMission)mission).checkTrigger;
 	        int i;
@@ -1390,7 +1407,7 @@ break;
       try {
         communication.exchangePacket(t, r, 1000);
       }
-      catch (errorTIMEOUT) { }
+      catch (errorTIMEOUT e) { throw e; }
       return r.flags;
     }
     /// <summary>
@@ -1480,56 +1497,60 @@ break;
 
     bool Save(string dir, bool OnlySerialName ){
       // The file name is the serial in hex. Without OnlySerialName, the mission epoch is added as
-      // well, using a 12-hour clock hour (hh).
+      // well, with a 24-hour clock hour (HH).
       string sn = Convert.ToString((int)serial, 16);
       Stream os;
       if(OnlySerialName)
 	      os = File.OpenWrite(dir+"\\"+ sn + ".DAT");
       else
-	      os = File.OpenWrite(dir+"\\"+ sn + "-" + currentMission.epoch.ToString("yyyyMMddhhmmss") + ".DAT");
-      byte [] B;
+	      os = File.OpenWrite(dir+"\\"+ sn + "-" + currentMission.epoch.ToString("yyyyMMddHHmmss") + ".DAT");
+      try {
+        byte [] B;
 
-      // Field order and sizes here must stay matched with LoadHeader. The order is model, version,
-      // epoch ticks, time, flash size, E2 size, serial, the mission fields, then the E2 image and
-      // flash image. Last come a 4-byte note length and the UTF-8 notes.
-      B = BitConverter.GetBytes(model); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes(version); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes(epoch.Ticks); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes(time); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes(flashSize); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes(e2romSize); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes(serial); 
-      os.Write(B, 0, B.Length);
+        // Field order and sizes here must stay matched with LoadHeader. The order is model, version,
+        // epoch ticks, time, flash size, E2 size, serial, the mission fields, then the E2 image and
+        // flash image. Last come a 4-byte note length and the UTF-8 notes.
+        B = BitConverter.GetBytes(model); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes(version); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes(epoch.Ticks); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes(time); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes(flashSize); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes(e2romSize); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes(serial); 
+        os.Write(B, 0, B.Length);
 
-      B = BitConverter.GetBytes((uint)currentMission.start); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes((uint)currentMission.period); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes((ushort)currentMission.flags); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes(currentMission.epoch.Ticks); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes((uint)currentMission.time); 
-      os.Write(B, 0, B.Length);
-      B = BitConverter.GetBytes((uint)currentMission.next); 
-      os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes((uint)currentMission.start); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes((uint)currentMission.period); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes((ushort)currentMission.flags); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes(currentMission.epoch.Ticks); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes((uint)currentMission.time); 
+        os.Write(B, 0, B.Length);
+        B = BitConverter.GetBytes((uint)currentMission.next); 
+        os.Write(B, 0, B.Length);
 
-      os.Write(E2ROM, 0, E2ROM.Length);
-      // A missing download is saved as zeros of the full flash size, so the layout stays fixed.
-      if(FLASH == null) FLASH = new byte[flashSize];
-      os.Write(FLASH, 0, FLASH.Length);
-      if(PostMissionNotes == null) PostMissionNotes = "";
-      byte [] enc = Encoding.UTF8.GetBytes(PostMissionNotes);
-      B = BitConverter.GetBytes(enc.Length);
-      os.Write(B, 0, B.Length);
-      os.Write(enc, 0, enc.Length);
-      os.Close();
+        os.Write(E2ROM, 0, E2ROM.Length);
+        // A missing download is saved as zeros of the full flash size, so the layout stays fixed.
+        if(FLASH == null) FLASH = new byte[flashSize];
+        os.Write(FLASH, 0, FLASH.Length);
+        if(PostMissionNotes == null) PostMissionNotes = "";
+        byte [] enc = Encoding.UTF8.GetBytes(PostMissionNotes);
+        B = BitConverter.GetBytes(enc.Length);
+        os.Write(B, 0, B.Length);
+        os.Write(enc, 0, enc.Length);
+      }
+      finally {
+        os.Close();
+      }
       return true;
     }
 

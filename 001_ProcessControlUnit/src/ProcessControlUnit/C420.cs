@@ -148,7 +148,7 @@ namespace ProcessControlUnit
         }
 
         /// <summary>
-        /// Sets terminating so asynchReader stops re-arming, then keeps polling for 2 seconds to
+        /// Sets terminating so serve stops re-arming, then keeps polling for up to 2 seconds to
         /// let an outstanding read finish before the handle is closed. The cached calibration is
         /// always dropped, even when not connected.
         /// </summary>
@@ -158,8 +158,11 @@ namespace ProcessControlUnit
             {
                 terminating = true;
                 int start = Environment.TickCount;
-                while (Environment.TickCount - start < 2000)
+                while (asynchInThread != null && Environment.TickCount - start < 2000)
+                {
+                    Thread.Sleep(10);
                     serve();
+                }
                 usbhid.close();
                 usbhid = null;
             }
@@ -180,25 +183,21 @@ namespace ProcessControlUnit
 
         #region protocollo
         /// <summary>
-        /// Runs on its own thread and performs one blocking report read. On failure or a short read
-        /// it frees the unmanaged buffers and nulls inputReportBuffer, which serve() takes as "no
-        /// message" when the thread ends.
+        /// Runs on its own thread and performs one blocking report read, then frees the event and
+        /// the unmanaged buffers. On failure, a short read or once terminating, it nulls
+        /// inputReportBuffer, which serve() takes as "no message" when the thread ends.
         /// </summary>
         private void asynchReader()
         {
             int bytesRead = 0;
 
-            if (terminating)
-                return;
-
-            if (!FILEIO.FileIO.ReadFile(usbhid.IN, unManagedBuffer, inputReportBuffer.Length, ref bytesRead, unManagedOverlapped) || bytesRead != inputReportBuffer.Length)
-            {
-                Marshal.FreeHGlobal(unManagedOverlapped);
-                Marshal.FreeHGlobal(unManagedBuffer);
+            if (terminating || !FILEIO.FileIO.ReadFile(usbhid.IN, unManagedBuffer, inputReportBuffer.Length, ref bytesRead, unManagedOverlapped) || bytesRead != inputReportBuffer.Length)
                 inputReportBuffer = null;
-            }
             else
                 Marshal.Copy(unManagedBuffer, inputReportBuffer, 0, bytesRead);
+            FileIO.CloseHandle(((NativeOverlapped)Marshal.PtrToStructure(unManagedOverlapped, typeof(NativeOverlapped))).EventHandle);
+            Marshal.FreeHGlobal(unManagedOverlapped);
+            Marshal.FreeHGlobal(unManagedBuffer);
         }
 
         public void serve()
@@ -236,8 +235,8 @@ namespace ProcessControlUnit
                 }
 
                 // Each read gets a new auto-reset event and new unmanaged buffers sized to
-                // InputReportByteLength; they are freed only on the failure path in asynchReader.
-                if (asynchInThread == null)
+                // InputReportByteLength; asynchReader frees them. None is armed once terminating.
+                if (asynchInThread == null && !terminating)
                 {
                     NativeOverlapped Overlapped = new NativeOverlapped();
 

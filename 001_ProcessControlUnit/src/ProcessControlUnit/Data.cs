@@ -1947,12 +1947,13 @@ namespace ProcessControlUnit
                 }
 
                 xls.Save(SFD.FileName);
-
-            }
-            finally
-            {
                 this.Cursor = Cursors.Default;
                 MessageBox.Show("Saved To:" + SFD.FileName, "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                this.Cursor = Cursors.Default;
+                MessageBox.Show(ex.Message, "Exception", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
         }
@@ -2039,7 +2040,7 @@ namespace ProcessControlUnit
             int Y = e.MarginBounds.Height / 8;
             string F = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + "header.jpg";
             // Without a header image, the body starts at the top margin, and no title is printed.
-            if (!File.Exists(F)) return e.MarginBounds.Top;
+            if (!File.Exists(F)) return 0;
             try
             {
                 Graphics g = e.Graphics;
@@ -2057,6 +2058,7 @@ namespace ProcessControlUnit
                     float D = (PageWidth - W) / 2;
                     g.DrawImage(im, new Point((int)(r.Left + D * 100), r.Top));
                     Y = (int)(100 * (im.Height / im.VerticalResolution));
+                    im.Dispose();
                 }
                 catch (Exception) { }
 
@@ -2218,6 +2220,7 @@ namespace ProcessControlUnit
             Rectangle R2 = new Rectangle(r.Left, r.Top + Y, r.Width, r.Height - Y - 3 * H);
             Chart C = CreatePrinterFriendlyChart(chart1);
             C.Printing.PrintPaint(g, R2);
+            C.Dispose();
 
             StaticValuesFont.Dispose();
             StaticTitlesFont.Dispose();

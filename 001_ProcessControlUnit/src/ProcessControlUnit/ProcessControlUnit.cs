@@ -33,11 +33,22 @@ namespace ProcessControlUnit
 		PROCESS Process;
 		private System.ComponentModel.IContainer components = null;
 		
+		/// <summary>
+		/// The LED is switched off and the HID handle closed, so the receiver is not left lit or
+		/// held open after disposal, however the unit is disposed.
+		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing && components != null)
 			{
 				components.Dispose();
+			}
+			if (disposing && Radio != null)
+			{
+				Radio.LED(0);
+				if (Radio.usbhid != null)
+					Radio.usbhid.close();
+				Radio = null;
 			}
 			base.Dispose(disposing);
 		}
@@ -605,20 +616,9 @@ namespace ProcessControlUnit
 			return Identity;
 		}
 		
-		/// <summary>
-		/// The LED is switched off and the HID handle closed, so the receiver is not left lit or
-		/// held open after disposal.
-		/// </summary>
 		void IDisposable.Dispose()
 		{
 			base.Dispose();
-			if (Radio != null)
-			{
-				Radio.LED(0);
-				if (Radio.usbhid != null)
-					Radio.usbhid.close();
-				Radio = null;
-			}
 		}
 		
 		/// <summary>
@@ -678,15 +678,14 @@ namespace ProcessControlUnit
 			
 			// The control grows or shrinks by the height of the pressure panel only when
 			// visibility is about to change. This stops the height from being adjusted twice for
-			// the same state.
-			if (pP.Visible != ReadPressure)
+			// the same state. In LITE mode the pressure panel stays hidden even when ReadPressure
+			// is set.
+			if (pP.Visible != (ReadPressure && (ProgramMode != Security.PROGRAMMODE.LITE)))
 			{
-				if (ReadPressure)
+				if (!pP.Visible)
 				    Height += pP.Height;
 				else
 				    Height -= pP.Height;
-				// In LITE mode the pressure panel stays hidden even when ReadPressure is set,
-				// although the height has already been changed.
 				pP.Visible = ReadPressure && (ProgramMode != Security.PROGRAMMODE.LITE);
 			}
 			
@@ -731,7 +730,9 @@ namespace ProcessControlUnit
 				errorProvider1.SetError(lCValue, "No Radio Defined Click Setup To Fix.");
 				return;
 			}
-			while (Serving);
+			// Only a tick on this same thread can clear Serving, so waiting for it would never end.
+			if (Serving)
+			    return;
 			tTimer.Enabled = false;
 			Start s = new Start(Process, StartDevices, ProgramMode, RecordData);
 			if (s.ShowDialog() != DialogResult.OK)
@@ -827,7 +828,8 @@ namespace ProcessControlUnit
 		
 		private void tsbSetup_Click(object sender, EventArgs e)
 		{
-			while (Serving);
+			if (Serving)
+			    return;
 			tTimer.Enabled = false;
 			Setup S = new Setup(Radio, StartDevices, StopDevices, ReadPressure, PressureRate, PressureChannel, PressureReader, PrintReportAfterStop, ProgramMode, RecordData, DownloadRecordedData);
 			if (S.ShowDialog() != DialogResult.OK)
@@ -836,13 +838,14 @@ namespace ProcessControlUnit
 			    return;
 			}
 			// The dialog may replace the receiver. If no receiver is left, the method returns
-			// before any settings are applied, and the timer stays disabled.
+			// before any settings are applied, and the timer runs on to look for one.
 			Radio = S.Radio;
 			errorProvider1.Clear();
 			RadioCheck(PCUS);
 			if (Radio == null)
 			{
 				errorProvider1.SetError(lCValue, "No Radio Defined Click Setup To Fix.");
+				tTimer.Enabled = true;
 				return;
 			}
 			StartDevices = S.cbStartDevices.Checked;
@@ -908,7 +911,7 @@ namespace ProcessControlUnit
 		/// </summary>
 		private void pFStatus_DoubleClick(object sender, EventArgs e)
 		{
-			if (Radio != null && !Radio.usbhid.IsClosed())
+			if (Radio != null && Radio.usbhid != null && !Radio.usbhid.IsClosed())
 			{
 				if (pFStatus.BackColor == Color.LightGray)
 				{
@@ -1038,6 +1041,8 @@ namespace ProcessControlUnit
 				{
 					if (Process.AddPressure(P) != null)
 					{
+						if (pP.BackColor != Control.DefaultBackColor)
+						    pP.BackColor = Control.DefaultBackColor;
 						if (Graph != null && Graph.Visible)
 						    Graph.AddData2Graph();
 						if (!(lPVMax.Tag is PREAD && ((PREAD)lPVMax.Tag).pressure == Process.PMax.pressure))
@@ -1073,121 +1078,129 @@ namespace ProcessControlUnit
 		private void tTimer_Tick(object sender, EventArgs e)
 		{
 			// The Serving flag stops a tick from running while another is still in progress, for
-			// example while a modal dialog pumps messages. It must be cleared at the end, or every
-			// later tick returns at once.
+			// example while a modal dialog pumps messages. It is cleared at the end even when the
+			// tick throws, or every later tick would return at once.
 			if (Serving)
 			    return;
 			Serving = true;
-			// Queued packets are processed only when Handle() reports more than zero. The whole
-			// inbox is drained on each tick.
-			if (Radio != null && Radio.Handle() > 0)
+			try
 			{
-				while (Radio.Inbox.Count > 0)
-				    Add((Receiver.ReceiveRebuild)Radio.Inbox.Dequeue());
-			}
-			if (Radio != null)
-			{
-				if (Radio.usbhid == null)
+				// Queued packets are processed only when Handle() reports more than zero. The whole
+				// inbox is drained on each tick.
+				if (Radio != null && Radio.Handle() > 0)
 				{
-					errorProvider1.SetError(lCValue, "No Radio Found. Check Radio Or Click Setup To Fix.");
-					RadioCheck(PCUS);
+					while (Radio.Inbox.Count > 0)
+					    Add((Receiver.ReceiveRebuild)Radio.Inbox.Dequeue());
 				}
-			}
-			else
-			{
-				RadioCheck(PCUS);
-				if (Radio != null && Radio.usbhid != null)
-				    errorProvider1.Clear();
-			}
-			// Read pressure rate seconds
-			if (ReadPressure && PressureChannel >= 0)
-			{
-				if (PressureReader != null)
+				if (Radio != null)
 				{
-					if (!PressureReader.isConnected)
+					if (Radio.usbhid == null)
 					{
-                        USBHID.USB_HID d = C420.Find();
-						if (d == null)
+						errorProvider1.SetError(lCValue, "No Radio Found. Check Radio Or Click Setup To Fix.");
+						RadioCheck(PCUS);
+					}
+				}
+				else
+				{
+					RadioCheck(PCUS);
+					if (Radio != null && Radio.usbhid != null)
+					    errorProvider1.Clear();
+				}
+				// Read pressure rate seconds
+				if (ReadPressure && PressureChannel >= 0)
+				{
+					if (PressureReader != null)
+					{
+						if (!PressureReader.isConnected)
 						{
-							this.errorProvider1.SetError(this.lPValue, "No Pressure Reader Found. Check Pressure Reader Or Click Setup To Fix.");
+	                        USBHID.USB_HID d = C420.Find();
+							if (d == null)
+							{
+								this.errorProvider1.SetError(this.lPValue, "No Pressure Reader Found. Check Pressure Reader Or Click Setup To Fix.");
+							}
+							else
+							{
+								try
+								{
+									this.Cursor = Cursors.WaitCursor;
+									PressureReader.connect(d);
+									if (PressureReader.isConnected)
+									    PressureReader.GetCalibration();
+									this.Cursor = Cursors.Default;
+								}
+								catch (Exception ex)
+								{
+									this.Cursor = Cursors.Default;
+									this.errorProvider1.SetError(this.lPValue, ex.Message);
+								}
+							}
 						}
 						else
 						{
-							try
+							// Pressure is polled at most once every PressureRate seconds. After a
+							// failed read, LastPressureTime is still reset so the next attempt waits a
+							// full interval.
+							if ((DateTime.Now - LastPressureTime).TotalSeconds > PressureRate)
 							{
-								this.Cursor = Cursors.WaitCursor;
-								PressureReader.connect(d);
-								if (PressureReader.isConnected)
-								    PressureReader.GetCalibration();
-								this.Cursor = Cursors.Default;
-							}
-							catch (Exception)
-							{
-							}
-						}
-					}
-					else
-					{
-						// Pressure is polled at most once every PressureRate seconds. After a
-						// failed read, LastPressureTime is still reset so the next attempt waits a
-						// full interval.
-						if ((DateTime.Now - LastPressureTime).TotalSeconds > PressureRate)
-						{
-							C420_MESSAGE_VALUES test = new C420_MESSAGE_VALUES();
-							// data[2] carries the channel to read, so PressureChannel must fit in
-							// a byte. Values of -1 or below are kept away by the check above.
-							test.data[2] = (byte)(PressureChannel);
-							C420_MESSAGE M = PressureReader.usbSendAndWait(test);
-							if (M == null)
-							{
-								this.errorProvider1.SetError(this.lPValue, "Can Not Read Pressure. Check Pressure Reader And Connections.");
-								LastPressureTime = DateTime.Now;
-							}
-							else if (M is C420_MESSAGE_VALUES)
-							{
-								if (Process != null)
-								    Add(new PREAD(DateTime.Now, PressureReader.Counts2Pressure(PressureChannel, ((C420_MESSAGE_VALUES)M).raw)));
-								LastPressureTime = DateTime.Now;
+								C420_MESSAGE_VALUES test = new C420_MESSAGE_VALUES();
+								// data[2] carries the channel to read, so PressureChannel must fit in
+								// a byte. Values of -1 or below are kept away by the check above.
+								test.data[2] = (byte)(PressureChannel);
+								C420_MESSAGE M = PressureReader.usbSendAndWait(test);
+								if (M == null)
+								{
+									this.errorProvider1.SetError(this.lPValue, "Can Not Read Pressure. Check Pressure Reader And Connections.");
+									LastPressureTime = DateTime.Now;
+								}
+								else if (M is C420_MESSAGE_VALUES)
+								{
+									if (Process != null)
+									    Add(new PREAD(DateTime.Now, PressureReader.Counts2Pressure(PressureChannel, ((C420_MESSAGE_VALUES)M).raw)));
+									LastPressureTime = DateTime.Now;
+								}
 							}
 						}
 					}
 				}
+				switch(Status)
+				{
+					case STATUS.STOPPED:
+						if (lMessage.Text != string.Empty)
+						    lMessage.Text = string.Empty;
+					    break;
+					case STATUS.RUNNING:
+						String S = (DateTime.Now - Process.Started).ToString(@"dd\.hh\:mm\:ss") + " - #°C " + Process.Temperatures.Count.ToString();
+						if (lMessage.Text != S)
+						    lMessage.Text = S;
+						// A MaximumDuration of zero or less means there is no time limit. Once the
+						// limit is passed, the process is stopped, saved and ended the same way as a
+						// manual stop.
+						if ((Process.MaximumDuration.TotalSeconds > 0) && (DateTime.Now - Process.Started).TotalSeconds > Process.MaximumDuration.TotalSeconds)
+						{
+						    Process.Stop();
+							Process.Save(Root + "\\Data");
+							EndProcess();
+						}
+						// While running, a backup is written to Root\Data every 5 minutes or so.
+						// LastBackup is updated before the write, so a failing backup is not retried
+						// on every tick.
+						if ((DateTime.Now - LastBackup).TotalMinutes > 5)
+						{
+						    LastBackup =  DateTime.Now;
+						    Process.Backup(Root + "\\Data");
+						}
+						break;
+					case STATUS.ENDED:
+						String S2 = (Process.Stopped - Process.Started).ToString(@"dd\.hh\:mm\:ss") + " - #°C " + Process.Temperatures.Count.ToString();
+						if (lMessage.Text != S2)
+						    lMessage.Text = S2;
+		                 break;
+				}
 			}
-			switch(Status)
+			finally
 			{
-				case STATUS.STOPPED:
-					if (lMessage.Text != string.Empty)
-					    lMessage.Text = string.Empty;
-				    break;
-				case STATUS.RUNNING:
-					String S = (DateTime.Now - Process.Started).ToString(@"dd\.hh\:mm\:ss") + " - #°C " + Process.Temperatures.Count.ToString();
-					if (lMessage.Text != S)
-					    lMessage.Text = S;
-					// A MaximumDuration of zero or less means there is no time limit. Once the
-					// limit is passed, the process is stopped, saved and ended the same way as a
-					// manual stop.
-					if ((Process.MaximumDuration.TotalSeconds > 0) && (DateTime.Now - Process.Started).TotalSeconds > Process.MaximumDuration.TotalSeconds)
-					{
-					    Process.Stop();
-						Process.Save(Root + "\\Data");
-						EndProcess();
-					}
-					// While running, a backup is written to Root\Data every 5 minutes or so.
-					// LastBackup is updated before the write, so a failing backup is not retried
-					// on every tick.
-					if ((DateTime.Now - LastBackup).TotalMinutes > 5)
-					{
-					    LastBackup =  DateTime.Now;
-					    Process.Backup(Root + "\\Data");
-					}
-					break;
-				case STATUS.ENDED:
-					String S2 = (Process.Stopped - Process.Started).ToString(@"dd\.hh\:mm\:ss") + " - #°C " + Process.Temperatures.Count.ToString();
-					if (lMessage.Text != S2)
-					    lMessage.Text = S2;
-	                 break;
+				Serving = false;
 			}
-			Serving = false;
 		}
 
         private void tsbData_Click(object sender, EventArgs e)

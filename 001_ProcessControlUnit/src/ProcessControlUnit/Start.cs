@@ -300,9 +300,10 @@ namespace ProcessControlUnit
                 {
                     if (INTERFACE.Device == null)
                     {
-                        // A panel control whose device has gone is removed so the next tick scans
-                        // the ports again.
+                        // A panel control whose device has gone is removed, and disposed, so the
+                        // next tick scans the ports again.
                         pInterface.Controls.Remove(INTERFACE);
+                        INTERFACE.Dispose();
                         bStart.Enabled = false; 
                     }
                     else if (INTERFACE.GetCurrentStatus() == TSterilDiskInterface.STATUS.STS_IDLE)

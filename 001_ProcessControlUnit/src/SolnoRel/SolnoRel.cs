@@ -387,9 +387,9 @@ namespace SolnoRel
         private void checkGet()
         {
             if (type != NET_START_MISSION) throw new errorBADTYPE();
-            // Accepts only sizes 32, 26, 28 and 22; any other length throws errorFORMAT.
+            // Accepts only sizes 32, 26, 28, 24 and 22; any other length throws errorFORMAT.
             if (size != SIZE && size != OFS_AVERAGES1 && size != OFS_CHECKPERIOD &&
-                size != OFS_STOP) throw new errorFORMAT();
+                size != OFS_STOP + sizeof(ushort) && size != OFS_STOP) throw new errorFORMAT();
         }
         private void checkSet()
         {

@@ -22,9 +22,8 @@ namespace SolnoRel
             // Reset before the query so a port that matches nothing, or whose properties throw,
             // reports false.
             MultiBay = false;
-            ManagementObjectCollection collection;
             using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * From WIN32_SerialPort"))
-                collection = searcher.Get();
+            using (ManagementObjectCollection collection = searcher.Get())
             foreach (ManagementObject mo in collection) {
                 try
                 {
@@ -118,8 +117,11 @@ namespace SolnoRel
 
         public bool open(int device, uint baud) {
             // Device indexes refer to the array from the last listDevices call; calling this
-            // before listing leaves that array empty.
-            isMultiBay(portNames[device]);
+            // before listing leaves that array empty. A multi-bay entry "COMx [n]" opens port COMx
+            // on channel n - 1.
+            string[] data = portNames[device].Split(' ');
+            if (data.Length > 1) channel = (byte)(Byte.Parse(data[1].Trim('[', ']')) - 1);
+            isMultiBay(data[0]);
             close();
             int t = Environment.TickCount;
             // Busy-wait of 100 ms between closing the old port and opening the new one.
@@ -129,7 +131,7 @@ namespace SolnoRel
                 // At 9600 baud the zero-based channel is ORed into the speed value, so channel 2
                 // gives 9602; other speeds are used unchanged.
                 if(baud == 9600) baud |= channel;
-                port = new SerialPort(portNames[device], (int)baud);
+                port = new SerialPort(data[0], (int)baud);
                 port.DtrEnable = true;
                 port.Open();
                 // Zero timeout makes reads return at once; callers check BytesToRead before
@@ -301,13 +303,15 @@ namespace SolnoRel
             flush();
             // A zero byte sent at a quarter of the speed looks like a long low pulse at the normal
             // rate; at 115200 it is sent at 28800.
+            int speed = port.BaudRate;
             port.BaudRate = (int)(baudRate / 4);
             if (!putByte((byte)0)) {
-                // The speed is restored whether or not the byte was written.
-                port.BaudRate = (int)baudRate;
+                // The speed, with any channel bits, is restored whether or not the byte was
+                // written.
+                port.BaudRate = speed;
                 return false;
             } else {
-                port.BaudRate = (int)(baudRate);
+                port.BaudRate = speed;
                 return true;
             }
         }
@@ -329,7 +333,8 @@ namespace SolnoRel
 
         public string getSerialNumber() {
             // Names a multi-bay port with its one-based channel, the same form listDevices
-            // produces.
+            // produces; before a port is opened there is no name.
+            if (port == null) return "";
             if (port != null && isMultiBay(port.PortName)) return port.PortName + " [" + (channel + 1).ToString() + "]";
             else if (MultiBay) return port.PortName + " [" + (channel + 1).ToString() + "]";
             return port.PortName;
