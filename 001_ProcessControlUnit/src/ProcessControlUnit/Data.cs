@@ -1947,14 +1947,17 @@ namespace ProcessControlUnit
                 }
 
                 xls.Save(SFD.FileName);
-                this.Cursor = Cursors.Default;
-                MessageBox.Show("Saved To:" + SFD.FileName, "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {
-                this.Cursor = Cursors.Default;
                 MessageBox.Show(ex.Message, "Exception", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
             }
+            finally
+            {
+                this.Cursor = Cursors.Default;
+            }
+            MessageBox.Show("Saved To:" + SFD.FileName, "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
         }
 

@@ -46,8 +46,7 @@ namespace ProcessControlUnit
 			if (disposing && Radio != null)
 			{
 				Radio.LED(0);
-				if (Radio.usbhid != null)
-					Radio.usbhid.close();
+				Radio.Close();
 				Radio = null;
 			}
 			base.Dispose(disposing);
@@ -616,11 +615,6 @@ namespace ProcessControlUnit
 			return Identity;
 		}
 		
-		void IDisposable.Dispose()
-		{
-			base.Dispose();
-		}
-		
 		/// <summary>
 		/// If the current receiver's handle no longer reports a serial number, the receiver is
 		/// dropped. The code then searches the HID devices for one whose vendor and product IDs
@@ -680,13 +674,14 @@ namespace ProcessControlUnit
 			// visibility is about to change. This stops the height from being adjusted twice for
 			// the same state. In LITE mode the pressure panel stays hidden even when ReadPressure
 			// is set.
-			if (pP.Visible != (ReadPressure && (ProgramMode != Security.PROGRAMMODE.LITE)))
+			bool showPressure = ReadPressure && (ProgramMode != Security.PROGRAMMODE.LITE);
+			if (pP.Visible != showPressure)
 			{
-				if (!pP.Visible)
+				if (showPressure)
 				    Height += pP.Height;
 				else
 				    Height -= pP.Height;
-				pP.Visible = ReadPressure && (ProgramMode != Security.PROGRAMMODE.LITE);
+				pP.Visible = showPressure;
 			}
 			
 			switch(Status)

@@ -117,32 +117,9 @@ namespace SolnoRel
 
         public bool open(int device, uint baud) {
             // Device indexes refer to the array from the last listDevices call; calling this
-            // before listing leaves that array empty. A multi-bay entry "COMx [n]" opens port COMx
-            // on channel n - 1.
-            string[] data = portNames[device].Split(' ');
-            if (data.Length > 1) channel = (byte)(Byte.Parse(data[1].Trim('[', ']')) - 1);
-            isMultiBay(data[0]);
-            close();
-            int t = Environment.TickCount;
-            // Busy-wait of 100 ms between closing the old port and opening the new one.
-            do { } while (Environment.TickCount - t < 100);
-            try {
-                baudRate = baud;
-                // At 9600 baud the zero-based channel is ORed into the speed value, so channel 2
-                // gives 9602; other speeds are used unchanged.
-                if(baud == 9600) baud |= channel;
-                port = new SerialPort(data[0], (int)baud);
-                port.DtrEnable = true;
-                port.Open();
-                // Zero timeout makes reads return at once; callers check BytesToRead before
-                // reading.
-                port.ReadTimeout = 0;
-                t = Environment.TickCount;
-                // Another 100 ms busy-wait after opening, before the caller may send.
-                do { } while (Environment.TickCount - t < 100);
-                return true;
-            } catch (Exception) { }
-            return false;
+            // before listing leaves that array empty. A multi-bay entry "COMx [n]" is opened as
+            // open(string, uint) reads it: port COMx on channel n - 1.
+            return open(portNames[device], baud);
         }
         public bool open(string Serial, uint baud) {
             string[] data = Serial.Split(' ');
@@ -160,15 +137,21 @@ namespace SolnoRel
             isMultiBay(Serial);
             close();
             int t = Environment.TickCount;
+            // Busy-wait of 100 ms between closing the old port and opening the new one.
             do { } while (Environment.TickCount - t < 100);
             try {
                 baudRate = baud;
+                // At 9600 baud the zero-based channel is ORed into the speed value, so channel 2
+                // gives 9602; other speeds are used unchanged.
                 if(baud == 9600) baud |= channel;
                 port = new SerialPort(Serial, (int)baud);
                 port.DtrEnable = true;
                 port.Open();
+                // Zero timeout makes reads return at once; callers check BytesToRead before
+                // reading.
                 port.ReadTimeout = 0;
                 t = Environment.TickCount;
+                // Another 100 ms busy-wait after opening, before the caller may send.
                 do { } while (Environment.TickCount - t < 100);
                 return true;
             } catch (Exception) { }
@@ -335,7 +318,7 @@ namespace SolnoRel
             // Names a multi-bay port with its one-based channel, the same form listDevices
             // produces; before a port is opened there is no name.
             if (port == null) return "";
-            if (port != null && isMultiBay(port.PortName)) return port.PortName + " [" + (channel + 1).ToString() + "]";
+            if (isMultiBay(port.PortName)) return port.PortName + " [" + (channel + 1).ToString() + "]";
             else if (MultiBay) return port.PortName + " [" + (channel + 1).ToString() + "]";
             return port.PortName;
         }
