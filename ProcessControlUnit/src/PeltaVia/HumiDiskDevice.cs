@@ -652,18 +652,18 @@ private bool writeE2ROM()
 
 
 /// <summary>
-/// Only models with bit 0x100 report a battery level. The raw value is converted as 1248.06 / raw,
-/// and 0 yields NaN. It returns true even when the exchange fails, leaving NaN.
+/// Only models with the BATTERY_MEASURE bit report a battery level. The raw value is converted as
+/// 1248.06 / raw, and 0 yields NaN. It returns true even when the exchange fails, leaving NaN.
 /// </summary>
 public override bool GetBatteryLevel()
 {
 	BatteryLevel = double.NaN;
 	
-	if( ( model & (ushort) 0x100 ) == 0 ) return false;
+	if( ( model & BATTERY_MEASURE ) == 0 ) return false;
 
 	SolnoRel.packet tx = new SolnoRel.packet();
 	SolnoRel.packet rx = new SolnoRel.packet();
-	tx.type = 0xba; tx.size = 0;
+	tx.type = packetDirectory.NET_GET_BATTERY_LEVEL; tx.size = 0;
 	try {
 		communication.exchangePacketB(tx, rx, 10000);
 		BatteryLevel = rx.contentReadUInt16(0);
@@ -695,9 +695,9 @@ private bool Reconnect()
 	SolnoRel.packetNET_CONNECT txpack = new SolnoRel.packetNET_CONNECT();
 	SolnoRel.packetNET_CONNECT rxpack = new SolnoRel.packetNET_CONNECT();
 
-	// Command 0xffff is the same one that opens a session in connect. Only a 100 ms reply is
+	// Command CONNECT is the same one that opens a session in connect. Only a 100 ms reply is
 	// awaited.
-	txpack.command = 0xffff;
+	txpack.command = packetNET_CONNECT.NET_CONNECT_CONNECT;
 	try {
 		communication.exchangePacket(txpack, rxpack, 100);
 		return true;
@@ -729,19 +729,19 @@ public override int fastconnect()
 	SolnoRel.packetNET_CONNECT txpack = new SolnoRel.packetNET_CONNECT();
 	SolnoRel.packetNET_CONNECT rxpack = new SolnoRel.packetNET_CONNECT();
 
-	txpack.command = 0;
+	txpack.command = packetNET_CONNECT.NET_CONNECT_DISCONNECT;
 	try { communication.exchangePacket(txpack, rxpack, 1000); }
 	catch(SolnoRel.error) {  }
 
 	model = rxpack.model;
 	version = rxpack.version;
 
-	txpack.command = 0xffff;
+	txpack.command = packetNET_CONNECT.NET_CONNECT_CONNECT;
 	txpack.model = model;
 	txpack.version = version;
 	communication.exchangePacket(txpack, rxpack, 500);
 
-	if (rxpack.command != 0xffff) return retval;
+	if (rxpack.command != packetNET_CONNECT.NET_CONNECT_CONNECT) return retval;
 
 	epoch = rxpack.epoch;
 	time = rxpack.time;
@@ -798,7 +798,7 @@ private int connect(bool on)
 	if( progress != null ) progress.showProgressStart(8);
 	for (int i = 0; true; i++)
 	{
-		txpack.command = 0;
+		txpack.command = packetNET_CONNECT.NET_CONNECT_DISCONNECT;
 		try { communication.exchangePacket(txpack, rxpack, 1500); }
 		catch (SolnoRel.error e) {
 			if (i >= 8) throw e;
@@ -814,13 +814,13 @@ private int connect(bool on)
 
 	if( on )
 	{
-		txpack.command = 0xffff;
+		txpack.command = packetNET_CONNECT.NET_CONNECT_CONNECT;
 		txpack.model = model;
 		txpack.version = version;
 		communication.exchangePacket(txpack, rxpack, 1500);
 
-		// The device must echo 0xffff for the session to count as open.
-		if (rxpack.command != 0xffff) throw new error("CONNECT FAIL");
+		// The device must echo CONNECT for the session to count as open.
+		if (rxpack.command != packetNET_CONNECT.NET_CONNECT_CONNECT) throw new error("CONNECT FAIL");
 
 		epoch = rxpack.epoch;
 		time = rxpack.time;
@@ -859,7 +859,7 @@ private int connect(bool on)
 
 		currentMission = getMission();
 
-		if ((model & (ushort)0x100) != 0)
+		if ((model & BATTERY_MEASURE) != 0)
 		{
 			// attempt to read battery level
 			try { GetBatteryLevel(); } catch(Exception) { }
@@ -961,8 +961,8 @@ public override bool getCurrentRead(VelvirexRead read)
 	SolnoRel.packetNET_SPOT_READ rcvpack = new SolnoRel.packetNET_SPOT_READ();
 
 	if( read != null ) {
-		read.error[0] = 99; read.value[0] = 0;
-		read.error[1] = 99; read.value[1] = 0;
+		read.error[0] = TSC_error.INVALID; read.value[0] = 0;
+		read.error[1] = TSC_error.INVALID; read.value[1] = 0;
 	}
 
 	try { communication.exchangePacket(poll, rcvpack, 2000); }
@@ -988,13 +988,13 @@ public override VelvirexMission getMissionObject()
 
 
 /// <summary>
-/// Flag 0x400 is always set. A first exchange with size 0 asks the device for its payload size, and
-/// the second exchange sends the mission with that size. Each exchange gets 5 tries before a
+/// ACQ_FLAG_RADIO is always set. A first exchange with size 0 asks the device for its payload size,
+/// and the second exchange sends the mission with that size. Each exchange gets 5 tries before a
 /// timeout is thrown.
 /// </summary>
 public override void startMission(VelvirexMission mission)
 {
-	mission.flags |= 0x400;
+	mission.flags |= VelvirexMission.ACQ_FLAG_RADIO;
 	
 	SolnoRel.packetNET_STERILDISK_START_MISSION tx = new SolnoRel.packetNET_STERILDISK_START_MISSION();
 	SolnoRel.packetNET_STERILDISK_START_MISSION rx = new SolnoRel.packetNET_STERILDISK_START_MISSION();
@@ -1091,13 +1091,13 @@ public override VelvirexMission getMission()
 	// if uncommitted
 	// if capable of recover mode and
 	// if there is a recover mission in EEPROM
-	if( ((currentMission.flags == 0) || (currentMission.flags == 0x400))
+	if( ((currentMission.flags == 0) || (currentMission.flags == VelvirexMission.ACQ_FLAG_RADIO))
 					&& can_recover && recover_available ) {
 		currentMission.epoch = new DateTime(2000, 1, 1).
 				AddSeconds(E2RecoverStart);
 		currentMission.start = 0;
 		currentMission.period = E2RecoverRate;
-		currentMission.flags = 0x4000;
+		currentMission.flags = VelvirexMission.ACQ_FLAG_STOPPED;
 	}
 
 	return currentMission;

@@ -21,14 +21,14 @@ namespace PeltaVia
 
         public abstract void setCommunication(communication communication);
         /// <summary>
-        /// Sends a connect packet with command 0 and waits up to 1000 for the reply. A
+        /// Sends a connect packet with command DISCONNECT and waits up to 1000 for the reply. A
         /// communication error gives null instead of an exception, so callers must check for null.
         /// </summary>
         public static PeltaVia GetPeltaVia(communication communication)
         {
             packetNET_CONNECT packetTx = new packetNET_CONNECT();
             packetNET_CONNECT packetRx = new packetNET_CONNECT();
-            packetTx.command = 0;
+            packetTx.command = packetNET_CONNECT.NET_CONNECT_DISCONNECT;
             try
             {
                 communication.exchangePacket(packetTx, packetRx, 1000);

@@ -849,7 +849,7 @@ namespace PeltaVia
 
 			packetNET_CONNECT p = new packetNET_CONNECT();
 			packetNET_CONNECT s = new packetNET_CONNECT();
-			p.command = 0;
+			p.command = packetNET_CONNECT.NET_CONNECT_DISCONNECT;
 
 			try
 			{
@@ -869,13 +869,13 @@ namespace PeltaVia
 
             can_start_manually = version >= 0x0200;
 
-            // The second CONNECT with command 0xFFFF must echo 0xFFFF for the logger to be
+            // The second CONNECT with command CONNECT must echo it for the logger to be
             // accepted; only then are its sizes, serial and source read.
-            p.command = 0xFFFF;
+            p.command = packetNET_CONNECT.NET_CONNECT_CONNECT;
             p.model = model;
             p.version = version;
             communication.exchangePacket(p, s, 500);
-			if( s.command != 0xFFFF) 
+			if( s.command != packetNET_CONNECT.NET_CONNECT_CONNECT) 
 				return source;		
 
 			epoch = s.epoch;

@@ -453,11 +453,11 @@ namespace PeltaVia
             this.BatteryLevel = Double.NaN;
             packet request = new packet();
             packet reply = new packet();
-            // Bit 0x0100 of the model marks loggers that answer the battery request. Other models
-            // return false without any exchange.
-            if ((this.model & 0x0100) == 0x0100)
+            // The BATTERY_MEASURE bit of the model marks loggers that answer the battery request.
+            // Other models return false without any exchange.
+            if ((this.model & BATTERY_MEASURE) == BATTERY_MEASURE)
             {
-                request.type = 0xba;
+                request.type = packetDirectory.NET_GET_BATTERY_LEVEL;
                 request.size = 0;
                 try
                 {
@@ -1092,7 +1092,7 @@ namespace PeltaVia
             packetNET_CONNECT reply = new packetNET_CONNECT();
 
             // GET MODEL
-            request.command = 0;
+            request.command = packetNET_CONNECT.NET_CONNECT_DISCONNECT;
             try
             {
                 // A failure in the model query is ignored. model and version then come from the
@@ -1118,14 +1118,14 @@ namespace PeltaVia
             this.can_start_manually = (this.version >= 0x200);
 
             // FAST CONNECT
-            request.command = 65535;
+            request.command = packetNET_CONNECT.NET_CONNECT_CONNECT;
             request.model = this.model;
             request.version = this.version;
 
             // This exchange is not wrapped, so a timeout propagates to the caller. A reply whose
-            // command is not 0xffff means the handshake failed and -1 is returned.
+            // command is not CONNECT means the handshake failed and -1 is returned.
             this.communication.exchangePacket(request, reply, 500);
-            if (reply.command != 0xffff)
+            if (reply.command != packetNET_CONNECT.NET_CONNECT_CONNECT)
             {
                 return ret;
             }
@@ -1380,8 +1380,8 @@ namespace PeltaVia
                 return false;
             }
 
-            // Model bit 0x200 marks loggers that support the fast read.
-            if ((this.model & 512) != 0x200)
+            // The HI_SPEED bit of the model marks loggers that support the fast read.
+            if ((this.model & HI_SPEED) != HI_SPEED)
             {
                 return false;
             }

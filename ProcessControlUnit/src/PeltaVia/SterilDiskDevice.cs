@@ -798,13 +798,14 @@ namespace PeltaVia {
     public override bool GetBatteryLevel()
     {
     	BatteryLevel = Double.NaN;
-      // Bit 0x0100 of model marks units that report battery. The level is 1248.06 divided by the
-      // raw reading. For example, a raw reading of 416 gives 3.0. A zero reading gives NaN.
-      if ((model & 0x0100) == 0)
+      // The BATTERY_MEASURE bit of model marks units that report battery. The level is 1248.06
+      // divided by the raw reading. For example, a raw reading of 416 gives 3.0. A zero reading
+      // gives NaN.
+      if ((model & BATTERY_MEASURE) == 0)
         return false;
       packet t = new packet();
       packet r = new packet();
-      t.type = 186;
+      t.type = packetDirectory.NET_GET_BATTERY_LEVEL;
       t.size = 0;
       try {
 	      communication.exchangePacketB(t, r, 10000);
@@ -831,7 +832,7 @@ namespace PeltaVia {
       }
       packetNET_CONNECT t = new packetNET_CONNECT();
       packetNET_CONNECT r = new packetNET_CONNECT();
-      t.command = 0xffff;
+      t.command = packetNET_CONNECT.NET_CONNECT_CONNECT;
       try {
         communication.exchangePacket(t, r, 100);
         return true;
@@ -860,7 +861,7 @@ namespace PeltaVia {
       packetNET_CONNECT t, r;
       t = new packetNET_CONNECT();
       r = new packetNET_CONNECT();
-      t.command = 0;
+      t.command = packetNET_CONNECT.NET_CONNECT_DISCONNECT;
       try {
         communication.exchangePacket(t, r, 1000);
       }
@@ -875,11 +876,11 @@ namespace PeltaVia {
       else
 	      unitCount = 32768.0f;
 
-      t.command = 0xffff;
+      t.command = packetNET_CONNECT.NET_CONNECT_CONNECT;
       t.model = model;
       t.version = version;
       communication.exchangePacket(t, r, 500);
-      if (r.command != 0xffff)
+      if (r.command != packetNET_CONNECT.NET_CONNECT_CONNECT)
         return result;
       epoch = r.epoch;
       time = r.time;
@@ -929,7 +930,7 @@ namespace PeltaVia {
         progress.showProgressStart(16);
       }
       for (int i = 0; ; i++) {
-        t.command = 0;
+        t.command = packetNET_CONNECT.NET_CONNECT_DISCONNECT;
         try {
           communication.exchangePacket(t, r, 1000);
           break;
@@ -951,10 +952,10 @@ namespace PeltaVia {
 	      unitCount = 32768.0f;
 
       if (on) {
-        t.command = 0xffff;
+        t.command = packetNET_CONNECT.NET_CONNECT_CONNECT;
         t.model = model;
         t.version = version;        communication.exchangePacket(t, r, 500);
-        if (r.command != 0xffff)
+        if (r.command != packetNET_CONNECT.NET_CONNECT_CONNECT)
           throw new error("CONNECT FAIL");
         epoch = r.epoch;
         time = r.time;
@@ -988,7 +989,7 @@ namespace PeltaVia {
         result = r.source;
         readE2ROM();
         currentMission = getMission();
-      if( (model&0x100) != 0)
+      if( (model&BATTERY_MEASURE) != 0)
       {
       try {
       	GetBatteryLevel();
@@ -1146,7 +1147,7 @@ namespace PeltaVia {
     {
     	if(!(communication.getReaderPort() is deviceRS232HD))
     		return false;
-    	if((model & 512) == 0) return false;
+    	if((model & HI_SPEED) == 0) return false;
     	// The ninth decimal digit of the serial is the hardware revision. Revisions 8 and 9 need
     	// firmware 2.01 or later for the fast transfer.
     	uint rev = (serial/100000000)%10;
@@ -1165,9 +1166,9 @@ namespace PeltaVia {
       packetNET_SPOT_READ t = new packetNET_SPOT_READ();
       packetNET_SPOT_READ r = new packetNET_SPOT_READ();
       if (read != null) {
-        // Preset to error 0x63 and value 0 so the caller sees a failed read if the exchange
+        // Preset to error INVALID and value 0 so the caller sees a failed read if the exchange
         // throws.
-        read.error[0] = 0x63;
+        read.error[0] = TSC_error.INVALID;
         read.value[0] = 0;
       }
       try {
@@ -1188,8 +1189,8 @@ namespace PeltaVia {
     }
 
     public override void startMission(VelvirexMission mission) {
-      // Sets bit 0x0400 on the caller's mission object before sending.
-      mission.flags |= 0x0400;
+      // Sets ACQ_FLAG_RADIO on the caller's mission object before sending.
+      mission.flags |= VelvirexMission.ACQ_FLAG_RADIO;
       switch (type) {
       case PeltaViaType.PASTEURCYLJUMBO:
       case PeltaViaType.STERILCYLJUMBO:
@@ -1387,13 +1388,13 @@ break;
 	        
 	        // An idle or just-armed unit that holds recovery data is shown as a recovered mission.
 	        // The start time is the E2 seconds from 2000-01-01, the period is the stored rate, and
-	        // the flags are 0x4000.
-	        if( (currentMission.flags == 0 || currentMission.flags == 0x0400) && can_recover && recover_available )
+	        // the flags are ACQ_FLAG_STOPPED.
+	        if( (currentMission.flags == 0 || currentMission.flags == VelvirexMission.ACQ_FLAG_RADIO) && can_recover && recover_available )
 		{
 		        currentMission.epoch = new DateTime(2000,1,1).AddSeconds(E2RecoverStart);
 	        	currentMission.start      = 0;
 		        currentMission.period = E2RecoverRate;
-		        currentMission.flags      = 0x4000;
+		        currentMission.flags      = VelvirexMission.ACQ_FLAG_STOPPED;
 		}
 	}
 	break;

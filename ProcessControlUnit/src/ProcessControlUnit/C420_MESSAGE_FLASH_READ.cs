@@ -4,7 +4,7 @@ namespace ProcessControlUnit
     {
         void Init()
         {
-            type = 0x82;
+            type = TYPE_FLASH_READ;
             data[0] = 0x52;
             data[1] = 0x45;
             data[2] = 0x41;

@@ -4,7 +4,7 @@ namespace ProcessControlUnit
     {
         void Init()
         {
-            type = 0x81;
+            type = TYPE_FLASH_WRITE;
             data[0] = 0x57;
             data[1] = 0x52;
             data[2] = 0x49;

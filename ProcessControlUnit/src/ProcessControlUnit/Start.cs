@@ -218,13 +218,13 @@ namespace ProcessControlUnit
                                         INTERFACE.SDM.stop = INTERFACE.SDM.start + (uint)Process.MaximumDuration.TotalSeconds;
                                         INTERFACE.SDM.time = 0;
                                         INTERFACE.SDM.next = 0;
-                                        // Bit 10 is always set; bit 9 is added only when
-                                        // RecordData is false. Both are set before
+                                        // ACQ_FLAG_RADIO is always set; ACQ_FLAG_ONLY_RADIO is
+                                        // added only when RecordData is false. Both are set before
                                         // INTERFACE.Start() so the device receives them with the
                                         // mission.
-                                        INTERFACE.SDM.flags = (ushort)(1 << 10);
+                                        INTERFACE.SDM.flags = VelvirexMission.ACQ_FLAG_RADIO;
                                         if (!RecordData)
-                                            INTERFACE.SDM.flags |= (ushort)(1 << 9);
+                                            INTERFACE.SDM.flags |= VelvirexMission.ACQ_FLAG_ONLY_RADIO;
                                         VelvirexMission Mission = INTERFACE.Start();
                                         if (Mission == null)
                                         {

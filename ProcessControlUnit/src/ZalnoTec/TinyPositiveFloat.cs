@@ -95,7 +95,7 @@ namespace ZalnoTec
                 // Converts the exponent to IEEE single precision, where the bias is 127 and this
                 // format's bias is 4. The 13 fraction bits are moved to the top of the 23-bit
                 // float mantissa.
-                exponent += 127 - 4;
+                exponent += 127 - TINYFLOAT_EXPONENT_ZERO;
 
                 // Float storage
                 UInt32 f = (exponent << 23) | (decimal_digits << 10);
