@@ -546,7 +546,7 @@ namespace MelviRix
                                             // Pressure on channel 1 is converted using the
                                             // temperature from channel 0 in kelvin, so both
                                             // channels come from the same read.
-                                            lDPressure.Text = ((PeltaVia.PressureDiskDevice)this.SDD).countsToBAR( this.SDR.value[1], (float)((PeltaVia.PressureDiskDevice)this.SDD).countsToKelvin( this.SDR.value[0] ) ).ToString( "##0.000 bar" );
+                                            lDPressure.Text = ((PeltaVia.PressureDiskDevice)this.SDD).countsToBAR( this.SDR.value[1], ((PeltaVia.PressureDiskDevice)this.SDD).countsToKelvin( this.SDR.value[0] ) ).ToString( "##0.000 bar" );
                                         }
                                         catch( Exception )
                                         {

@@ -231,9 +231,8 @@ namespace PeltaVia
             {
                 {
                     p.sequence = i;
-                    // OFS_B1 (64) is used as the payload size, and the last packet is padded with
-                    // 0xFF.
-                    for(int k=0;k<(OFS_B1);k++)
+                    // Each packet carries 64 bytes, and the last one is padded with 0xFF.
+                    for(int k=0;k<64;k++)
                         p.content[k] = (j < e2romSize)
                             ? E2ROM[j++] : (byte)0xFF;
                 }
@@ -352,7 +351,7 @@ namespace PeltaVia
 				{
 					// The raw reading is inverse to the level, so a level is derived as 1248.06
 					// divided by it; zero gives NaN.
-					BatteryLevel = (double)1248.06 / (double)BatteryLevel;
+					BatteryLevel = 1248.06 / BatteryLevel;
 				}
 				else
 					BatteryLevel = Double.NaN;
@@ -403,7 +402,7 @@ namespace PeltaVia
 			// The ntcC term applies only below 0 °C, giving a polynomial resistance ratio that
 			// equals 1 at 0 °C.
 			if (celsius < 0)
-				temp = (double)(ntcC * celsius * (celsius - 100));
+				temp = ntcC * celsius * (celsius - 100);
 			else
 				temp = 0.0;
 
@@ -419,36 +418,36 @@ namespace PeltaVia
 		{
 			float temp = counts / unitCount * comparisonResistor;
 			double x;
-			double high;
+			double low;
 
 			// The search walks down and up in 100-degree steps to bracket the reading, returning
 			// -273.15 or 1000 when it runs out of range, then bisects to a 0.001-degree interval.
-			for (high = 0.0; celsiusToCountsHelperRTD(high) > temp; high -= 100.0)
+			for (low = 0.0; celsiusToCountsHelperRTD(low) > temp; low -= 100.0)
 			{
-				if (high < -273.15)
-					return (float)-273.15f;
+				if (low < -273.15)
+					return -273.15f;
 			}
 
-			double low;
+			double high;
 
-			for (low = 140; celsiusToCountsHelperRTD(low) < temp; low += 100.0)
+			for (high = 140; celsiusToCountsHelperRTD(high) < temp; high += 100.0)
 			{
-				if (low > 1000)
-					return (float)1000;
+				if (high > 1000)
+					return 1000;
 			}
 
-			while (low - high > 0.001)
+			while (high - low > 0.001)
 			{
-				x = (high + low) / 2;
+				x = (low + high) / 2;
 				// The ratio rises with temperature, so a midpoint above the target becomes the new
-				// upper bound held in low.
+				// upper bound.
 				if (celsiusToCountsHelperRTD(x) > temp)
-					low = x;
-				else
 					high = x;
+				else
+					low = x;
 			}
 
-			return (float)((high + low) / 2.0);
+			return (float)((low + high) / 2.0);
 		}
 
 		public override float countsToCelsius(UInt16 counts)
@@ -493,10 +492,10 @@ namespace PeltaVia
 		{
 			// The raw count is reinterpreted as a signed 16-bit value, so e.g. 65535 becomes -1
 			// before the polynomial is applied.
-			UInt16 Nx = (UInt16)(N);
-			Int16 Nz = BitConverter.ToInt16(BitConverter.GetBytes(Nx), 0);
+			UInt16 unsignedN = (UInt16)N;
+			Int16 signedN = BitConverter.ToInt16(BitConverter.GetBytes(unsignedN), 0);
 
-			N = Nz;
+			N = signedN;
 
 			// Pressure is a polynomial in temperature t (cubic for the offset, quadratic for the
 			// gain, linear for the squared term) applied to the signed count N.
@@ -558,7 +557,7 @@ namespace PeltaVia
 					break;
 			}
 
-			double res = (high + low) / (double)2;
+			double res = (high + low) / 2;
 			res = Math.Exp(res);
 
 			res = 1 / (1 / res + 1 / parallelResistor);
@@ -623,44 +622,44 @@ namespace PeltaVia
 			return null;
 
             uint counter = N;
-            uint Ncounter = counter * (uint)4.0;
+            uint Ncounter = counter * 4;
             // Each logged reading takes 4 bytes: a little-endian unsigned temperature channel at
             // N*4, then a signed pressure channel at N*4+2.
-            UInt16 chp = (UInt16)(FLASH[Ncounter + 1] << 8);
-            chp |= FLASH[Ncounter];
-            UInt16 bch = (UInt16)(FLASH[2 + Ncounter + 1] << 8);
-            bch |= FLASH[2 + Ncounter];
+            UInt16 temperature = (UInt16)(FLASH[Ncounter + 1] << 8);
+            temperature |= FLASH[Ncounter];
+            UInt16 pressure = (UInt16)(FLASH[2 + Ncounter + 1] << 8);
+            pressure |= FLASH[2 + Ncounter];
 
             // Erased flash reads as 0xFF, so both channels at 0xFFFF mean no reading was stored at
             // this index.
-            if (chp == 0xffff && bch == 0xffff)
+            if (temperature == 0xffff && pressure == 0xffff)
                 return null;
 
             // For periods of 5 or less, the reading is averaged with up to 4 preceding readings; b
             // ends as the number of samples summed, e.g. N=2 sums readings 2,1,0 and divides by 3.
             if ((currentMission.period <= 5) && (counter != 0))
             {
-                int ch = chp;
-                int tot = (int)(BitConverter.ToInt16(FLASH, 2 + (int)(Ncounter)));
+                int ch = temperature;
+                int tot = BitConverter.ToInt16(FLASH, 2 + (int)Ncounter);
                 uint b;
-                for (b = 1; (counter > (uint)(0)) && (b < (uint)(5)); ++b)
+                for (b = 1; (counter > 0) && (b < 5); ++b)
                 {
                     counter--;
-                    Ncounter = counter * (uint)(4);
+                    Ncounter = counter * 4;
 
-                    ch += BitConverter.ToUInt16(FLASH, (int)(Ncounter));
-                    tot += BitConverter.ToInt16(FLASH, 2 + (int)(Ncounter));
+                    ch += BitConverter.ToUInt16(FLASH, (int)Ncounter);
+                    tot += BitConverter.ToInt16(FLASH, 2 + (int)Ncounter);
                 }
-                chp = (UInt16)(ch / b);
+                temperature = (UInt16)(ch / b);
                 short t = (short)(tot / b);
                 // The signed pressure average is carried back in the unsigned value slot as its
                 // raw bit pattern; countsToPascal reinterprets it as Int16.
-                bch = BitConverter.ToUInt16(BitConverter.GetBytes(t), 0);
+                pressure = BitConverter.ToUInt16(BitConverter.GetBytes(t), 0);
             }
 
             VelvirexRead result = new VelvirexRead(2);
-            result.value[0] = chp;
-            result.value[1] = bch;
+            result.value[0] = temperature;
+            result.value[1] = pressure;
             return result;
         }
 

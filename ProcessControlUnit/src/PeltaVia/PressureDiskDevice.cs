@@ -290,7 +290,7 @@ namespace PeltaVia
 
             // WRITE THE GENERAL PARAMETERS PACKETS
             ushort sequence = 8;
-            // Each packet carries OFS_B1 (64) bytes, so sequence 8 addresses byte 8 * 64 = 512.
+            // Each packet carries 64 bytes, so sequence 8 addresses byte 8 * 64 = 512.
             // Writing therefore starts at OFS_ADDRESS and leaves the serial and calibration block
             // below 512 untouched.
             uint ofs = 512;
@@ -298,9 +298,7 @@ namespace PeltaVia
             while (ofs < this.e2romSize)
             {
                 wr.sequence = sequence;
-                // OFS_B1 is used here only as the packet payload length of 64 bytes, not as a
-                // calibration offset.
-                for (int i = 0; i < OFS_B1; i++)
+                for (int i = 0; i < 64; i++)
                 {
                     if (ofs >= this.e2romSize)
                     {
@@ -532,13 +530,13 @@ namespace PeltaVia
         private double celsiusToCountsHelperRTD(double celsius)
         {
             // resistenceRatio = RT/RC
-            double newton = celsius >= 0 ? 0 : this.ntcC * celsius * (celsius - 100);
-            newton += this.ntcB;
-            newton *= celsius;
-            newton += this.ntcA;
-            newton *= celsius;
-            newton += 1;
-            return newton;
+            double ratio = celsius >= 0 ? 0 : this.ntcC * celsius * (celsius - 100);
+            ratio += this.ntcB;
+            ratio *= celsius;
+            ratio += this.ntcA;
+            ratio *= celsius;
+            ratio += 1;
+            return ratio;
         }
 
         /// <summary>CountsToCelsiuses the RTD.</summary>
@@ -549,50 +547,49 @@ namespace PeltaVia
             // The RTD path ignores parallelResistor, because isPT is true exactly when that
             // resistor is zero.
             double resistenceRatio = (counts / this.unitCount) * this.comparisonResistor;
-            double leftBound;
-            double rightBound = 0;
-            // Despite the names, rightBound is the lower bracket. It steps down 100 °C at a time
-            // until the ratio at that temperature falls below the target. Below -273.15 the result
-            // is clamped.
-            while (this.celsiusToCountsHelperRTD(rightBound) > resistenceRatio)
+            double upperBound;
+            double lowerBound = 0;
+            // The lower bracket steps down 100 °C at a time until the ratio at that temperature
+            // falls below the target. Below -273.15 the result is clamped.
+            while (this.celsiusToCountsHelperRTD(lowerBound) > resistenceRatio)
             {
-                if (rightBound < -273.15)
+                if (lowerBound < -273.15)
                 {
                     return (float)-273.15;
                 }
 
-                rightBound -= 100;
+                lowerBound -= 100;
             }
 
-            leftBound = 140;
-            // leftBound is the upper bracket, starting at 140 °C and stepping up until the ratio
+            upperBound = 140;
+            // The upper bracket starts at 140 °C and steps up until the ratio
             // exceeds the target. Above 1000 °C the result is clamped to 1000.
-            while (this.celsiusToCountsHelperRTD(leftBound) < resistenceRatio)
+            while (this.celsiusToCountsHelperRTD(upperBound) < resistenceRatio)
             {
-                if (leftBound > 1000)
+                if (upperBound > 1000)
                 {
                     return 1000;
                 }
 
-                leftBound += 100;
+                upperBound += 100;
             }
 
             // Bisection relies on the ratio rising with temperature. It stops once the bracket is
             // 0.001 °C wide.
-            while (leftBound - rightBound > 0.001)
+            while (upperBound - lowerBound > 0.001)
             {
-                double mid = (leftBound + rightBound) / 2;
+                double mid = (upperBound + lowerBound) / 2;
                 if (this.celsiusToCountsHelperRTD(mid) > resistenceRatio)
                 {
-                    leftBound = mid;
+                    upperBound = mid;
                 }
                 else
                 {
-                    rightBound = mid;
+                    lowerBound = mid;
                 }
             }
 
-            return (float)((leftBound + rightBound) / 2);
+            return (float)((upperBound + lowerBound) / 2);
         }
 
         /// <summary>Celsiuses the counts.</summary>
@@ -682,15 +679,15 @@ namespace PeltaVia
             N = signedN;
             // The pressure polynomial is cubic in temperature t for the offset, quadratic in t for
             // the linear gain, and linear in t for the N^2 term.
-            float div = this.A0 + (this.A1 * t) + (this.A2 * t * t) + (this.A3 * t * t * t) + (this.B0 + (this.B1 * t) + (this.B2 * t * t)) * N + (this.C0 + (this.C1 * t)) * N * N;
-            if (Single.IsNaN(div))
+            float pressure = this.A0 + (this.A1 * t) + (this.A2 * t * t) + (this.A3 * t * t * t) + (this.B0 + (this.B1 * t) + (this.B2 * t * t)) * N + (this.C0 + (this.C1 * t)) * N * N;
+            if (Single.IsNaN(pressure))
             {
                 // If the coefficients yield NaN, the signed raw count is returned in place of a
                 // pressure.
                 return N;
             }
 
-            return div;
+            return pressure;
         }
 
         /// <summary>Bars the counts.</summary>
@@ -764,12 +761,12 @@ namespace PeltaVia
                 }
             }
 
-            double resultero = (lb + rb) / 2;
-            resultero = Math.Exp(resultero);
+            double resistance = (lb + rb) / 2;
+            resistance = Math.Exp(resistance);
             // The parallel resistor is combined back in before rescaling to counts. This mirrors
             // countsToCelsiusNTC.
-            resultero = 1 / ((1 / resultero) + (1 / this.parallelResistor));
-            return (resultero / this.comparisonResistor) * this.unitCount;
+            resistance = 1 / ((1 / resistance) + (1 / this.parallelResistor));
+            return (resistance / this.comparisonResistor) * this.unitCount;
         }
 
         /// <summary>Tick the lengths.</summary>
@@ -846,8 +843,9 @@ namespace PeltaVia
                 return null;
             }
 
-            // Each record is 4 bytes: a 16-bit value, then a 16-bit second word, both
-            // little-endian. Record N starts at N * 4. For example, N = 3 reads bytes 12 to 15.
+            // Each record is 4 bytes: the 16-bit temperature count, then the 16-bit pressure
+            // count, both little-endian. Record N starts at N * 4. For example, N = 3 reads bytes
+            // 12 to 15.
             if ((N * 4) + 4 > this.FLASH.Length)
             {
                 return null;
@@ -855,22 +853,22 @@ namespace PeltaVia
 
             uint index = N;
             uint addr = index * 4;
-            ushort value = this.FLASH[addr + 1];
-            value <<= 8;
-            value |= this.FLASH[addr];
-            ushort error = this.FLASH[2 + addr + 1];
-            error <<= 8;
-            error |= this.FLASH[2 + addr];
+            ushort temperature = this.FLASH[addr + 1];
+            temperature <<= 8;
+            temperature |= this.FLASH[addr];
+            ushort pressure = this.FLASH[2 + addr + 1];
+            pressure <<= 8;
+            pressure |= this.FLASH[2 + addr];
             // Both words at 0xffff mark an unwritten record. The download buffers are pre-filled
             // with 0xff, so slots that were never read also return null.
-            if (value == 0xffff && error == 0xffff)
+            if (temperature == 0xffff && pressure == 0xffff)
             {
                 return null;
             }
 
             VelvirexRead read = new VelvirexRead(2);
-            read.value[0] = value;
-            read.value[1] = error;
+            read.value[0] = temperature;
+            read.value[1] = pressure;
             return read;
         }
 
@@ -1139,7 +1137,7 @@ namespace PeltaVia
             this.type = TypeFromSerial(this.serial);
            
             this.description = reply.description;
-            ret = (int)reply.source;
+            ret = reply.source;
             // The calibration read must follow the handshake, which supplies e2romSize.
             this.readE2ROM();
             // A failed read leaves the empty mission that getMission sets.
@@ -1388,8 +1386,8 @@ namespace PeltaVia
 
             // This takes the hundred-millions digit of the serial. For example, 812345678 gives 8.
             // Series 8 and 9 need firmware version 0x201 or later.
-            uint serie2 = (this.serial / 100000000) % 10;
-            if ((serie2 == 8 || serie2 == 9) && this.version < ((2 << 8) + 1))
+            uint series = (this.serial / 100000000) % 10;
+            if ((series == 8 || series == 9) && this.version < ((2 << 8) + 1))
             {
                 return false;
             }

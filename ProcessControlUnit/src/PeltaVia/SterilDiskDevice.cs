@@ -194,14 +194,13 @@ namespace PeltaVia {
     	}
     }
     /// <summary>
-    /// A 16-byte field at offset 514. OFS_NTCB is used only for its value of 16. Reading stops at
-    /// the first zero byte. Writing pads with zeros, keeps one byte per char and cuts longer
-    /// strings at 16.
+    /// A 16-byte field at offset 514, up to the note. Reading stops at the first zero byte.
+    /// Writing pads with zeros, keeps one byte per char and cuts longer strings at 16.
     /// </summary>
     string E2description {
       get {
       	StringBuilder sb = new StringBuilder();
-      	for(int i=0;i<OFS_NTCB;i++) {
+      	for(int i=0;i<OFS_NOTE-OFS_DESCRIPTION;i++) {
       		char c = (char)E2ROM[OFS_DESCRIPTION+i];
 	      	if (c==0) break;
 	      	sb.Append(c);
@@ -209,7 +208,7 @@ namespace PeltaVia {
       	return sb.ToString();
       }
       set {
-      	for(int i=0;i<OFS_NTCB;i++) {
+      	for(int i=0;i<OFS_NOTE-OFS_DESCRIPTION;i++) {
       		E2ROM[OFS_DESCRIPTION+i] = (i<value.Length) ? (byte)value[i] : (byte)0;
       	}       	
       }
@@ -480,10 +479,10 @@ namespace PeltaVia {
     /// in kelvin.
     /// </summary>
     double celsiusToCountsHelperNTC(double x) {
-      double result  = (double)ntcD;
-      result = (double)(result * x + ntcC);
-      result = (double)(result * x + ntcB);
-      result = (double)(result * x + ntcA);
+      double result  = ntcD;
+      result = result * x + ntcC;
+      result = result * x + ntcB;
+      result = result * x + ntcA;
       return result;
     }
 
@@ -506,11 +505,11 @@ namespace PeltaVia {
       }
       // conversione dalla resistenza alla temperatura
       t = Math.Log(t);
-      double result = (double)ntcD;
-      result = (double)(result * t + ntcC);
-      result = (double)(result * t + ntcB);
-      result = (double)(result * t + ntcA);
-      result = (double)(1/result-273.15);
+      double result = ntcD;
+      result = result * t + ntcC;
+      result = result * t + ntcB;
+      result = result * t + ntcA;
+      result = 1/result-273.15;
       // Pasteurisation models are clamped to a maximum of 100 °C.
       if((type == PeltaViaType.PASTEURDISK || type == PeltaViaType.PASTEURCYL || type == PeltaViaType.PASTEURCYLRADIO || type == PeltaViaType.P_MICRO || type == PeltaViaType.P_MICRO_L || type == PeltaViaType.P_MICRO_XL)
       	 && result > 100.0)
@@ -528,10 +527,10 @@ namespace PeltaVia {
 	if (celsius >= 0)
      		result = 0.0d;
         else
-	        result = (double)ntcC*celsius*(celsius-100);
-        result += (double)ntcB;
+	        result = ntcC*celsius*(celsius-100);
+        result += ntcB;
         result *= celsius;
-        result += (double)ntcA;
+        result += ntcA;
         result *= celsius;
         result += 1.0;
 		return result;
@@ -652,10 +651,10 @@ namespace PeltaVia {
     public override double tickLength(double t) {
       if (IsQuarzed)
         return 1;
-      double result = (double)rc3;
-      result = (double)(result * t + rc2);
-      result = (double)(result * t + rc1);
-      result = (double)(result * t + rc0);
+      double result = rc3;
+      result = result * t + rc2;
+      result = result * t + rc1;
+      result = result * t + rc0;
       return result;
     }
 
@@ -677,25 +676,25 @@ namespace PeltaVia {
 
       E2ROM = new byte[e2romSize];
       ushort sequence = 0;
-      uint FLASHpointer = 0;
+      uint E2pointer = 0;
       int retry = 0;
 
       if (progress != null)
       	progress.showProgressStart((int)e2romSize);
       try {
-        while (FLASHpointer < e2romSize) {
+        while (E2pointer < e2romSize) {
 
           t.sequence = sequence;
           try {
             communication.exchangePacket(t, r, 1000);
             for (int j = 0; j < 256; j++)
             {
-		      if (FLASHpointer >= e2romSize) 
+		      if (E2pointer >= e2romSize) 
 	      	      		break;
-              E2ROM[FLASHpointer++] = r.content[j];
+              E2ROM[E2pointer++] = r.content[j];
 	    }
           if (progress != null)
-	     progress.showProgress((int)FLASHpointer);
+	     progress.showProgress((int)E2pointer);
             sequence++;
             retry = 0;
           }
@@ -724,17 +723,17 @@ namespace PeltaVia {
       packetNET_WRITE_E2ROM t = new packetNET_WRITE_E2ROM();
       packetNET_WRITE_E2ROM r = new packetNET_WRITE_E2ROM();
       ushort sequence = 0x200/64;
-      uint FLASHpointer = 0x200;
+      uint E2pointer = 0x200;
       int retry = 0;
 
-      while (FLASHpointer < e2romSize) {
+      while (E2pointer < e2romSize) {
 
           t.sequence = sequence;
           for (int j = 0; j < 64; j++)
-	     if (FLASHpointer >= e2romSize) 
+	     if (E2pointer >= e2romSize) 
 	     	t.content[j] = 0xff;
 	     else
-	           t.content[j] = E2ROM[FLASHpointer++];
+	           t.content[j] = E2ROM[E2pointer++];
           try {
             communication.exchangePacket(t, r, 2000);
             sequence++;
@@ -742,7 +741,7 @@ namespace PeltaVia {
           }
           catch (errorTIMEOUT e) {
             // The block is filled again from its start, under the same sequence.
-            FLASHpointer = (uint)sequence*64;
+            E2pointer = (uint)sequence*64;
             if (++retry > 5) throw e;
           }
       }
@@ -757,7 +756,7 @@ namespace PeltaVia {
       packetNET_WRITE_E2ROM r = new packetNET_WRITE_E2ROM();
 
       ushort sequence = 0;
-      uint FLASHpointer = 0;
+      uint E2pointer = 0;
       int retry = 0;
 
 
@@ -767,22 +766,22 @@ namespace PeltaVia {
       try {
         // Progress is started with e2romSize but only reaches e2romSize/2, because the second half
         // is sent without progress updates.
-        while (FLASHpointer < e2romSize/2) {
+        while (E2pointer < e2romSize/2) {
           // compone un blocco da 64 char riempito da FF
           t.sequence = sequence;
           for (int j = 0; j < 64; j++) {
-            t.content[j] = (FLASHpointer >= e2romSize) ? (byte)0xff: E2ROM[FLASHpointer++];
+            t.content[j] = (E2pointer >= e2romSize) ? (byte)0xff: E2ROM[E2pointer++];
           }
           // Esegue il commando
           try {
             communication.exchangePacket(t, r, 2000);
             if (progress != null)
-	     		progress.showProgress((int)FLASHpointer);
+	     		progress.showProgress((int)E2pointer);
             sequence++;
             retry = 0;
           }
           catch (errorTIMEOUT e) {
-            FLASHpointer = (uint)sequence*64;
+            E2pointer = (uint)sequence*64;
             if (++retry > 5) throw e;
           }
         }
@@ -1466,7 +1465,7 @@ break;
     /// across a packet boundary (offset 254) would read past the packet.
     /// </summary>
     private ushort getLoggedReadingFromUnit(ushort N) {
-      uint index = (uint)N;
+      uint index = N;
       if(index > TotalAcq) return 0;
       int numpack = (int)((index*2)/255);
       int offset = (int)((index*2)%255);
@@ -1526,17 +1525,17 @@ break;
         B = BitConverter.GetBytes(serial); 
         os.Write(B, 0, B.Length);
 
-        B = BitConverter.GetBytes((uint)currentMission.start); 
+        B = BitConverter.GetBytes(currentMission.start); 
         os.Write(B, 0, B.Length);
-        B = BitConverter.GetBytes((uint)currentMission.period); 
+        B = BitConverter.GetBytes(currentMission.period); 
         os.Write(B, 0, B.Length);
-        B = BitConverter.GetBytes((ushort)currentMission.flags); 
+        B = BitConverter.GetBytes(currentMission.flags); 
         os.Write(B, 0, B.Length);
         B = BitConverter.GetBytes(currentMission.epoch.Ticks); 
         os.Write(B, 0, B.Length);
-        B = BitConverter.GetBytes((uint)currentMission.time); 
+        B = BitConverter.GetBytes(currentMission.time); 
         os.Write(B, 0, B.Length);
-        B = BitConverter.GetBytes((uint)currentMission.next); 
+        B = BitConverter.GetBytes(currentMission.next); 
         os.Write(B, 0, B.Length);
 
         os.Write(E2ROM, 0, E2ROM.Length);

@@ -549,22 +549,21 @@ namespace ProcessControlUnit
 
             int ofs = 24 * C;
             byte[] data;
-            byte b1;
 
             data = BitConverter.GetBytes(m);
             // Writes the four bytes of each float in order, so the six values fill exactly 24
             // bytes.
-            foreach (byte b2 in data) { b1 = b2; Data[ofs++] = b1; }
+            foreach (byte item in data) Data[ofs++] = item;
             data = BitConverter.GetBytes(q);
-            foreach (byte b2 in data) { b1 = b2; Data[ofs++] = b1; }
+            foreach (byte item in data) Data[ofs++] = item;
             data = BitConverter.GetBytes(a);
-            foreach (byte b2 in data) { b1 = b2; Data[ofs++] = b1; }
+            foreach (byte item in data) Data[ofs++] = item;
             data = BitConverter.GetBytes(b);
-            foreach (byte b2 in data) { b1 = b2; Data[ofs++] = b1; }
+            foreach (byte item in data) Data[ofs++] = item;
             data = BitConverter.GetBytes(c);
-            foreach (byte b2 in data) { b1 = b2; Data[ofs++] = b1; }
+            foreach (byte item in data) Data[ofs++] = item;
             data = BitConverter.GetBytes(d);
-            foreach (byte b2 in data) { b1 = b2; Data[ofs++] = b1; }
+            foreach (byte item in data) Data[ofs++] = item;
 
             return true;
         }

@@ -1776,15 +1776,13 @@ namespace ProcessControlUnit
         {
             if (dgvDataTemperature.Columns[e.ColumnIndex].Name == "When")
             {
-                string V = ((DateTime)e.Value).ToString("HH:mm:ss");
-                e.Value = V;
+                e.Value = ((DateTime)e.Value).ToString("HH:mm:ss");
                 e.FormattingApplied = true;
             }
 
             if (dgvDataTemperature.Columns[e.ColumnIndex].Name == "Temperature")
             {
-                string V = ((double)e.Value).ToString("##0.00");
-                e.Value = V;
+                e.Value = ((double)e.Value).ToString("##0.00");
                 e.FormattingApplied = true;
             }
             if (dgvDataTemperature.Columns[e.ColumnIndex].Name == "F0")
@@ -1815,15 +1813,13 @@ namespace ProcessControlUnit
         {
             if (dgvDataPressure.Columns[e.ColumnIndex].Name == "When")
             {
-                string V = ((DateTime)e.Value).ToString("HH:mm:ss");
-                e.Value = V;
+                e.Value = ((DateTime)e.Value).ToString("HH:mm:ss");
                 e.FormattingApplied = true;
             }
 
             if (dgvDataPressure.Columns[e.ColumnIndex].Name == "Pressure")
             {
-                string V = ((double)e.Value).ToString("##0.00");
-                e.Value = V;
+                e.Value = ((double)e.Value).ToString("##0.00");
                 e.FormattingApplied = true;
             }
         }

@@ -128,7 +128,7 @@ namespace ProcessControlUnit
             this.tsslName.Size = new System.Drawing.Size(122, 19);
             this.tsslName.Spring = true;
             this.tsslName.DoubleClickEnabled = true;
-            this.tsslName.DoubleClick += new System.EventHandler(this.tsslName_Click);
+            this.tsslName.DoubleClick += new System.EventHandler(this.tsslName_DoubleClick);
             // 
             // tsslLastReceived
             // 
@@ -1137,11 +1137,11 @@ namespace ProcessControlUnit
 							// full interval.
 							if ((DateTime.Now - LastPressureTime).TotalSeconds > PressureRate)
 							{
-								C420_MESSAGE_VALUES test = new C420_MESSAGE_VALUES();
+								C420_MESSAGE_VALUES request = new C420_MESSAGE_VALUES();
 								// data[2] carries the channel to read, so PressureChannel must fit in
 								// a byte. Values of -1 or below are kept away by the check above.
-								test.data[2] = (byte)(PressureChannel);
-								C420_MESSAGE M = PressureReader.usbSendAndWait(test);
+								request.data[2] = (byte)PressureChannel;
+								C420_MESSAGE M = PressureReader.usbSendAndWait(request);
 								if (M == null)
 								{
 									this.errorProvider1.SetError(this.lPValue, "Can Not Read Pressure. Check Pressure Reader And Connections.");
@@ -1324,7 +1324,7 @@ namespace ProcessControlUnit
 		/// A text box is put in place of the name label at index 1 for editing. UpdateName removes
 		/// it once a valid name is committed.
 		/// </summary>
-		private void tsslName_Click(object sender, EventArgs e)
+		private void tsslName_DoubleClick(object sender, EventArgs e)
 		{
 			ToolStripTextBox t = new ToolStripTextBox();
 			t.Text = tsslName.Text;

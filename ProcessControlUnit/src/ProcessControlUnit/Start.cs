@@ -80,13 +80,13 @@ namespace ProcessControlUnit
                 tbReportNumber.Text = Process.ReportNumber;
                 tbProductCode.Text = Process.ProductCode;
                 tbNote.Text = Process.Notes;
-                nudSS.Value = (decimal)Process.Rate.Seconds;
-                nudMM.Value = (decimal)Process.Rate.Minutes;
+                nudSS.Value = Process.Rate.Seconds;
+                nudMM.Value = Process.Rate.Minutes;
                 // The hours boxes have a maximum of 24, so larger hour counts are clamped to keep
                 // Value from going out of range.
                 nudHH.Value = Math.Min(24,(decimal)(int)Process.Rate.TotalHours);
                 nud2HH.Value = Math.Min(24, (decimal)(int)Process.MaximumDuration.TotalHours);
-                nud2MM.Value = (decimal)Process.MaximumDuration.Minutes;
+                nud2MM.Value = Process.MaximumDuration.Minutes;
                 tbN.Text = Process.N.ToString("#0.00");
                 tbZ.Text = Process.Z.ToString("##0.00");
                 tbCutoff.Text = Process.Cutoff.ToString("##0.00");
@@ -94,11 +94,11 @@ namespace ProcessControlUnit
                 // Target and PreTarget are stored as a single F0 value; F0Helper splits it into
                 // the minutes and seconds shown in the boxes.
                 F0Helper aux = new F0Helper(Process.Target);
-                nudTargetMM.Value = (decimal)aux.Minutes;
-                nudTargetSS.Value = (decimal)aux.Seconds;
+                nudTargetMM.Value = aux.Minutes;
+                nudTargetSS.Value = aux.Seconds;
                 aux = new F0Helper(Process.PreTarget);
-                nudPreTargetMM.Value = (decimal)aux.Minutes;
-                nudPreTargetSS.Value = (decimal)aux.Seconds;
+                nudPreTargetMM.Value = aux.Minutes;
+                nudPreTargetSS.Value = aux.Seconds;
             }
         }
         private bool FileNameIsValid(string Name)

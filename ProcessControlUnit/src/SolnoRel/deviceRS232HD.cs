@@ -29,8 +29,8 @@ namespace SolnoRel
                 {
                     if (mo.Properties["DeviceID"].Value.Equals(portName))
                     {
-                        string deviceUSB = mo.Properties["PnpDeviceID"].Value.ToString();
-                        string[] dataNames = deviceUSB.Split('\\');
+                        string pnpDeviceID = mo.Properties["PnpDeviceID"].Value.ToString();
+                        string[] dataNames = pnpDeviceID.Split('\\');
                         // The PnP id is expected as "USB\VID_xxxx&PID_yyyy\..."; only VID 04D8
                         // with PID 000A counts as a multi-bay unit.
                         if (dataNames.Length > 1 && dataNames[0].Equals("USB"))
@@ -78,13 +78,13 @@ namespace SolnoRel
         }
 
         public string[] listDevices(bool all) {
-            List<string> portNames1 = new List<string>();
+            List<string> foundPorts = new List<string>();
             try {
                 List<COMPortInfo> comPortInfoList = COMPortInfo.GetCOMPortsInfo();
 
                 if (comPortInfoList != null) {
                     foreach (COMPortInfo comPort in comPortInfoList) {
-                        if (comPort.Description.ToUpper().Contains("DISKINTERFACEHS")) portNames1.Add(comPort.Name);
+                        if (comPort.Description.ToUpper().Contains("DISKINTERFACEHS")) foundPorts.Add(comPort.Name);
                     }
                 }
             }
@@ -92,20 +92,20 @@ namespace SolnoRel
             portNames = null;
             int len = 0;
             // First pass sizes the array: one entry per ordinary port, ten per multi-bay port.
-            for (int i = 0; i < portNames1.Count; i++) {
-                if (isMultiBay(portNames1[i])) len += 10;
+            for (int i = 0; i < foundPorts.Count; i++) {
+                if (isMultiBay(foundPorts[i])) len += 10;
                 else len++;
             }
             portNames = new string[len];
             int c = 0;
-            for (int i = 0; i < portNames1.Count; i++) {
-                if (!isMultiBay(portNames1[i]))
-                    portNames[c++] = portNames1[i];
+            for (int i = 0; i < foundPorts.Count; i++) {
+                if (!isMultiBay(foundPorts[i]))
+                    portNames[c++] = foundPorts[i];
                 else {
                     // Multi-bay ports expand to labels "COMx [1]" through "COMx [10]", which
                     // open(string, uint) parses back into a channel.
                     for (int j = 0; j < 10; j++)
-                        portNames[c++] = portNames1[i] + " [" + (j + 1).ToString() + "]";
+                        portNames[c++] = foundPorts[i] + " [" + (j + 1).ToString() + "]";
                 }
             }
             return portNames;
@@ -121,10 +121,10 @@ namespace SolnoRel
             // open(string, uint) reads it: port COMx on channel n - 1.
             return open(portNames[device], baud);
         }
-        public bool open(string Serial, uint baud) {
-            string[] data = Serial.Split(' ');
+        public bool open(string portName, uint baud) {
+            string[] data = portName.Split(' ');
             if (data.Length > 1) {
-                Serial = data[0];
+                portName = data[0];
                 data[1] = data[1].Replace("[", "");
                 data[1] = data[1].Replace("]", "");
                 try {
@@ -134,7 +134,7 @@ namespace SolnoRel
                 }
                 catch (Exception) { }
             }
-            isMultiBay(Serial);
+            isMultiBay(portName);
             close();
             int t = Environment.TickCount;
             // Busy-wait of 100 ms between closing the old port and opening the new one.
@@ -144,7 +144,7 @@ namespace SolnoRel
                 // At 9600 baud the zero-based channel is ORed into the speed value, so channel 2
                 // gives 9602; other speeds are used unchanged.
                 if(baud == 9600) baud |= channel;
-                port = new SerialPort(Serial, (int)baud);
+                port = new SerialPort(portName, (int)baud);
                 port.DtrEnable = true;
                 port.Open();
                 // Zero timeout makes reads return at once; callers check BytesToRead before
@@ -162,7 +162,7 @@ namespace SolnoRel
         public bool reopen(uint baud) {
             if (port == null)
                 throw new errorNOPORT();
-            string serialNumber = port.PortName; 
+            string portName = port.PortName;
             close();
             int t = Environment.TickCount;
             do { } while (Environment.TickCount - t < 100);
@@ -170,7 +170,7 @@ namespace SolnoRel
             {
                 baudRate = baud;
                 // Unlike open, the channel is ORed into every speed here, not only 9600.
-                port = new SerialPort(serialNumber, (int)baud | channel);
+                port = new SerialPort(portName, (int)baud | channel);
                 port.ReadBufferSize = 6000;
                 port.DtrEnable = true;
                 port.Open();

@@ -10,7 +10,7 @@ namespace ZalnoTec
     /// </summary>
     public class TinyPositiveFloat
     {
-        #region NAMESPACE DEFINITION
+        #region CONSTANTS
         /// <summary>
         /// Bit layout: the top 3 bits hold the exponent and the low 13 bits hold the fraction.
         /// Exponent 4 means a scale of 1, so each step changes the value by a factor of two.
