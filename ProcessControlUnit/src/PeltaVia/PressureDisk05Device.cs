@@ -223,30 +223,30 @@ namespace PeltaVia
             packetNET_WRITE_E2ROM p = new packetNET_WRITE_E2ROM();
             packetNET_WRITE_E2ROM a = new packetNET_WRITE_E2ROM();
 
-            UInt32 j;
-            ushort i = 8;
+            UInt32 ofs;
+            ushort sequence = 8;
             int retry = 0;
             //Head
-            for (j = 512; j < e2romSize;)
+            for (ofs = 512; ofs < e2romSize;)
             {
                 {
-                    p.sequence = i;
+                    p.sequence = sequence;
                     // Each packet carries 64 bytes, and the last one is padded with 0xFF.
                     for(int k=0;k<64;k++)
-                        p.content[k] = (j < e2romSize)
-                            ? E2ROM[j++] : (byte)0xFF;
+                        p.content[k] = (ofs < e2romSize)
+                            ? E2ROM[ofs++] : (byte)0xFF;
                 }
                 try
                 {
                     communication.exchangePacket(p, a, 2000);
-                    i++;
+                    sequence++;
                     retry = 0;
                 }
                 catch (errorTIMEOUT e)
                 {
                     // The block is filled again from its start, under the same sequence; six
                     // tries in all.
-                    j = (UInt32)i * 64;
+                    ofs = (UInt32)sequence * 64;
                     if (++retry > 5) throw e;
                 }
             }
