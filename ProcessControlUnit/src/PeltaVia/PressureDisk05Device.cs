@@ -118,16 +118,16 @@ namespace PeltaVia
         private void defaultCalibration()
         {
             parallelResistor = 0.0f;
-            comparisonResistor = (float)(1.62f);
-            ntcA = (float)(0.0039083f);
-            ntcB = (float)(-0.000000577500f);
-            ntcC = (float)(-0.0000000000041830f);
-            ntcD = (float)(0.0f);
+            comparisonResistor = 1.62f;
+            ntcA = 0.0039083f;
+            ntcB = -0.000000577500f;
+            ntcC = -0.0000000000041830f;
+            ntcD = 0.0f;
 
-            rc0 = (float)(1.024f);
-            rc1 = (float)(0.0f);
-            rc2 = (float)(0.0f);
-            rc3 = (float)(0.0f);
+            rc0 = 1.024f;
+            rc1 = 0.0f;
+            rc2 = 0.0f;
+            rc3 = 0.0f;
 
             A0 = 6267.558594f;
             A1 = -92.14423370f;

@@ -562,8 +562,8 @@ namespace PeltaVia
             }
 
             upperBound = 140;
-            // The upper bracket starts at 140 °C and steps up until the ratio
-            // exceeds the target. Above 1000 °C the result is clamped to 1000.
+            // The upper bracket starts at 140 °C and steps up until the ratio exceeds the target.
+            // Above 1000 °C the result is clamped to 1000.
             while (this.celsiusToCountsHelperRTD(upperBound) < resistenceRatio)
             {
                 if (upperBound > 1000)
